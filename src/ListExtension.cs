@@ -1,0 +1,24 @@
+using System;
+using Nemerle.Core;
+
+namespace Stalker_Mod_Manager
+{
+    static class ListExtension
+    {
+        /// <summary>
+        /// Recurses to the tail before applying f, so elements run last to first; stack depth grows
+        /// with list length.
+        /// </summary>
+        public static void IterRight<T>(this list<T> l, Action<T> f)
+        {
+            T a = default(T);
+            if (l is list<T>.Cons)
+            {
+                var cons = (list<T>.Cons)l;
+                a = cons.hd;
+                cons.tl.IterRight(f);
+                f(a);
+            }
+        }
+    }
+}
