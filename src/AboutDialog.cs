@@ -3,7 +3,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Drawing;
-using Localization;
 
 namespace Stalker_Mod_Manager
 {
@@ -13,7 +12,7 @@ namespace Stalker_Mod_Manager
     /// </summary>
     class AboutDialog : TabPage
     {
-        public AboutDialog() : base(Localizer.GetString("AboutPageTitle"))
+        public AboutDialog() : base(Localizer.Strings[17])
         {
             
         }
@@ -50,10 +49,10 @@ namespace Stalker_Mod_Manager
             SuspendLayout();
             _creditsText.AutoSize = true;
             _creditsText.Margin = new Padding(0, 0, 0, 12);
-            _creditsText.Text = Localizer.GetString("Credits") + "\r\n• Cake3 © 1999-2007 Chris Doe\r\n• Menees diff © 2002 Pat Rowe\r\n• Nemerle language © 2003-2006 The University of Wroclaw";
+            _creditsText.Text = Localizer.Strings[0] + "\r\n• Cake3 © 1999-2007 Chris Doe\r\n• Menees diff © 2002 Pat Rowe\r\n• Nemerle language © 2003-2006 The University of Wroclaw";
             _contributorsText.AutoSize = true;
             _contributorsText.Margin = new Padding(0, 0, 0, 12);
-            _contributorsText.Text = Localizer.GetString("Contributors") + "\r\n• [tester]\r\n• Marco \"Helper\" Verdi\r\n• Czech Translators Community\r\n• user_fox\r\n• Spanish Translators Community";
+            _contributorsText.Text = Localizer.Strings[1] + "\r\n• [tester]\r\n• Marco \"Helper\" Verdi\r\n• Czech Translators Community\r\n• user_fox\r\n• Spanish Translators Community";
             _contactLayout.AutoSize = true;
             _contactLayout.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             _contactLayout.Margin = new Padding(0, 0, 0, 12);
@@ -83,16 +82,16 @@ namespace Stalker_Mod_Manager
             _emailLink.Text = "support@modtool.example";
             _emailLink.LinkClicked += _emailLink_LinkClicked;
             _emailText.AutoSize = true;
-            _emailText.Text = Localizer.GetString("Email");
+            _emailText.Text = Localizer.Strings[2];
             _emailText.Margin = new Padding(0, 0, 4, 0);
             _homeLink.AutoSize = true;
             _homeLink.Margin = new Padding(0);
             _homeLink.Text = "http://www.modtool.example";
             _homeLink.LinkClicked += _homeLink_LinkClicked;
             _homeText.AutoSize = true;
-            _homeText.Text = Localizer.GetString("Home");
+            _homeText.Text = Localizer.Strings[55];
             _homeText.Margin = new Padding(0, 0, 0, 0);
-            _licenseTitleText.Text = Localizer.GetString("License");
+            _licenseTitleText.Text = Localizer.Strings[56];
             _licenseTitleText.AutoSize = true;
             _licenseTitleText.Margin = new Padding(0, 0, 0, 12);
             Experience.MakeDialogMain(_licenseTitleText);

@@ -115,7 +115,7 @@ namespace Stalker_Mod_Manager
       }
       catch (UnauthorizedAccessException)
       {
-        MessageBox.Show (Strings.CantSaveFs, Strings.MsgErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        MessageBox.Show (Localizer.Strings[8], Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
       }
     }
 

@@ -35,7 +35,7 @@ namespace Stalker_Mod_Manager
         this._archiveRadio.Size = new Drawing.Size(189, 0x11);
         this._archiveRadio.TabIndex = 0;
         this._archiveRadio.TabStop = true;
-        this._archiveRadio.Text = _N_Localizer2015.Strings[40] + " (*.7z, *.zip, *.rar)";
+        this._archiveRadio.Text = Localizer.Strings[13] + " (*.7z, *.zip, *.rar)";
         this._archiveRadio.UseVisualStyleBackColor = true;
         this._bodyPanel.Controls.Add(this._bodyTable);
         this._bodyPanel.AutoSize = true;
@@ -60,7 +60,7 @@ namespace Stalker_Mod_Manager
         this._cancelButton.Location = new Drawing.Point(120, 11);
         this._cancelButton.Size = new Drawing.Size(0x4b, 0x17);
         this._cancelButton.TabIndex = 3;
-        this._cancelButton.Text = _N_Localizer2015.Strings[41];
+        this._cancelButton.Text = Localizer.Strings[14];
         this._cancelButton.UseVisualStyleBackColor = true;
         this._commandPanel.Controls.Add(this._cancelButton);
         this._commandPanel.Controls.Add(this._okButton);
@@ -74,13 +74,13 @@ namespace Stalker_Mod_Manager
         this._directoryRadio.Size = new Drawing.Size(0x9f, 0x11);
         this._directoryRadio.TabIndex = 1;
         this._directoryRadio.TabStop = true;
-        this._directoryRadio.Text = _N_Localizer2015.Strings[42];
+        this._directoryRadio.Text = Localizer.Strings[15];
         this._directoryRadio.UseVisualStyleBackColor = true;
         this._okButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
         this._okButton.Location = new Drawing.Point(0x27, 11);
         this._okButton.Size = new Drawing.Size(0x4b, 0x17);
         this._okButton.TabIndex = 2;
-        this._okButton.Text = _N_Localizer2015.Strings[0x13];
+        this._okButton.Text = Localizer.Strings[3];
         this._okButton.UseVisualStyleBackColor = true;
         EventHandler handler = new EventHandler(this._okButton_Click);
         this._okButton.Click += handler;
@@ -98,7 +98,7 @@ namespace Stalker_Mod_Manager
         base.FormBorderStyle = FormBorderStyle.FixedDialog;
         base.ShowInTaskbar = false;
         base.StartPosition = FormStartPosition.CenterParent;
-        this.Text = _N_Localizer2015.Strings[0x2b];
+        this.Text = Localizer.Strings[16];
         Experience.MakeDialogBody(this);
         this._commandPanel.ResumeLayout(false);
         base.ResumeLayout(false);

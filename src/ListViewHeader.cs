@@ -112,3 +112,9 @@ internal class ListViewHeader<T>
     private Order _order = Order.Ascending;
   }
 }
+
+internal enum Order
+{
+  Ascending,
+  Descending
+}

@@ -20,7 +20,7 @@ namespace Stalker_Mod_Manager
 
     /// <summary>
     /// Each key maps to (translated, index). Repeated keys are skipped by the Contains check, so
-    /// one index serves every use of a text. The indices 0 to 45 must stay dense, because the array
+    /// one index serves every use of a text. The indices 0 to 56 must stay dense, because the array
     /// size comes from the key count.
     /// </summary>
     private static void FillStringMap (Hashtable<string, Entry> map)
@@ -189,6 +189,39 @@ namespace Stalker_Mod_Manager
 
       if (!map.Contains ("{0} conflicts with {1}.\r\nWhich mod should be given priority?"))
         map.Add ("{0} conflicts with {1}.\r\nWhich mod should be given priority?", new Entry (false, 45));
+
+      if (!map.Contains ("Readme"))
+        map.Add ("Readme", new Entry (false, 46));
+
+      if (!map.Contains ("Close"))
+        map.Add ("Close", new Entry (false, 47));
+
+      if (!map.Contains ("Contents"))
+        map.Add ("Contents", new Entry (false, 48));
+
+      if (!map.Contains ("Delete"))
+        map.Add ("Delete", new Entry (false, 49));
+
+      if (!map.Contains ("Snapshots"))
+        map.Add ("Snapshots", new Entry (false, 50));
+
+      if (!map.Contains ("Load"))
+        map.Add ("Load", new Entry (false, 51));
+
+      if (!map.Contains ("Save"))
+        map.Add ("Save", new Entry (false, 52));
+
+      if (!map.Contains ("A snapshot keeps the enabled mods, the saved games and the game settings, so that they can be restored later."))
+        map.Add ("A snapshot keeps the enabled mods, the saved games and the game settings, so that they can be restored later.", new Entry (false, 53));
+
+      if (!map.Contains ("Game Snapshots"))
+        map.Add ("Game Snapshots", new Entry (false, 54));
+
+      if (!map.Contains ("Home page:"))
+        map.Add ("Home page:", new Entry (false, 55));
+
+      if (!map.Contains ("License"))
+        map.Add ("License", new Entry (false, 56));
     }
 
 
@@ -201,7 +234,7 @@ namespace Stalker_Mod_Manager
 
 
 
-      // The size is the number of distinct keys, 46, which matches the highest index, 45, plus
+      // The size is the number of distinct keys, 57, which matches the highest index, 56, plus
       // one.
       Strings = new string [map.Count];
 

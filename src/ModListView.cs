@@ -56,7 +56,7 @@ namespace Stalker_Mod_Manager {
                     mod.Name,
                     mod.Version,
                     mod.Author,
-                    mod.IsActive ? Localizer.Strings[53] : Localizer.Strings[54]}, 
+                    mod.IsActive ? Localizer.Strings[42] : Localizer.Strings[43]}, 
                 imageIndex) {
                     ForeColor = mod.IsActive ? _enabledForeColor : _disabledForeColor,
                     Selected = false,
@@ -131,7 +131,7 @@ namespace Stalker_Mod_Manager {
             var temp = _items.Find(new ItemMatch(item => item.Mod == mod));
             if(temp is option<Item>.Some found) {
                 var enabledItem = found.val;
-                enabledItem.ListViewItem.SubItems[3].Text = Localizer.Strings[53];
+                enabledItem.ListViewItem.SubItems[3].Text = Localizer.Strings[42];
                 enabledItem.ListViewItem.ForeColor = _enabledForeColor;
             }
         }
@@ -140,7 +140,7 @@ namespace Stalker_Mod_Manager {
             var temp = _items.Find(new ItemMatch(item => item.Mod == mod));
             if(temp is option<Item>.Some found) {
                 var disabledItem = found.val;
-                disabledItem.ListViewItem.SubItems[3].Text = Localizer.Strings[54];
+                disabledItem.ListViewItem.SubItems[3].Text = Localizer.Strings[43];
                 disabledItem.ListViewItem.ForeColor = _disabledForeColor;
             }
         }
@@ -261,7 +261,7 @@ namespace Stalker_Mod_Manager {
             }
         }
         
-        private ModListView() {
+        public ModListView() {
             {
                 _largeImageList = new ImageList {
                     ColorDepth = ColorDepth.Depth32Bit,
@@ -301,6 +301,14 @@ namespace Stalker_Mod_Manager {
                     Location = new Point(0, 0)
                 };
                 _listView.ItemSelectionChanged += _listView_ItemSelectionChanged;
+                // The columns follow the sub-items that AddMod fills, in the same order.
+                _modListViewHeader = new ListViewHeader<ModMetadata>(_listView, new[] {
+                    new Nemerle.Builtins.Tuple<string, Function<ModMetadata, IComparable>>(Localizer.Strings[37], new ModKey(mod => mod.Name)),
+                    new Nemerle.Builtins.Tuple<string, Function<ModMetadata, IComparable>>(Localizer.Strings[38], new ModKey(mod => mod.Version)),
+                    new Nemerle.Builtins.Tuple<string, Function<ModMetadata, IComparable>>(Localizer.Strings[39], new ModKey(mod => mod.Author)),
+                    new Nemerle.Builtins.Tuple<string, Function<ModMetadata, IComparable>>(Localizer.Strings[41], new ModKey(mod => mod.IsActive))
+                });
+                Controls.Add(_listView);
             }
             
             {
@@ -323,6 +331,7 @@ namespace Stalker_Mod_Manager {
                         Option.UnSome(_items.Find(new ItemMatch(item => item.HasseViewItem == e.Tail))).Mod);
                 };
                 _hasseView.SelectionChanged += _hasseView_SelectionChanged;
+                Controls.Add(_hasseView);
             }
         }
 
@@ -401,6 +410,18 @@ namespace Stalker_Mod_Manager {
 
             public override bool apply(Item item) {
                 return _predicate(item);
+            }
+        }
+
+        private sealed class ModKey : Function<ModMetadata, IComparable> {
+            private readonly Func<ModMetadata, IComparable> _key;
+
+            public ModKey(Func<ModMetadata, IComparable> key) {
+                _key = key;
+            }
+
+            public override IComparable apply(ModMetadata mod) {
+                return _key(mod);
             }
         }
 

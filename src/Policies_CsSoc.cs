@@ -2,7 +2,6 @@ namespace Stalker_Mod_Manager
 {
   using Nemerle.Builtins;
   using Nemerle.Core;
-  using Cake3;
   using System;
   using System.IO;
 

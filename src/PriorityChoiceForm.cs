@@ -48,7 +48,7 @@ namespace Stalker_Mod_Manager
       _okButton.Location = new System.Drawing.Point(241, 12);
       _okButton.Size = new System.Drawing.Size(75, 23);
       _okButton.TabIndex = 0;
-      _okButton.Text = Strings.PriorityChoiceFormYesButton;
+      _okButton.Text = Localizer.Strings[3];
       _okButton.UseVisualStyleBackColor = true;
       _okButton.Click += new System.EventHandler(_okButton_Click);
       //
@@ -108,7 +108,7 @@ namespace Stalker_Mod_Manager
       this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
       this.ShowInTaskbar = false;
       this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-      this.Text = Strings.PriorityChoiceFormTitle;
+      this.Text = Localizer.Strings[44];
       Experience.MakeDialogBody(this);
       _commandPanel.ResumeLayout(false);
       _bodyTable.ResumeLayout(false);
@@ -122,7 +122,7 @@ namespace Stalker_Mod_Manager
       InitializeComponent();
 
       // The format string gets mod1 as {0} and mod2 as {1}, matching the radio order.
-      _mainText.Text = string.Format(Strings.PriorityChoiceFormText, mod1, mod2);
+      _mainText.Text = string.Format(Localizer.Strings[45], mod1, mod2);
       _mod1Radio.Text = mod1;
       _mod2Radio.Text = mod2;
 

@@ -79,7 +79,7 @@ namespace Stalker_Mod_Manager
         }
         else
         {
-          ControlEx.Invoke(activeForm, new ActionFunction(Callback));
+          ControlEx.Invoke(activeForm, new ActionFunction(Callback).apply_void);
         }
       }
 

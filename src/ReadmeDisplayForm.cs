@@ -197,7 +197,7 @@ namespace Stalker_Mod_Manager
       _okButton.Location = new Point(241, 12);
       _okButton.Size = new Size(75, 23);
       _okButton.TabIndex = 0;
-      _okButton.Text = _N_Localizer2015.Strings[19];
+      _okButton.Text = Localizer.Strings[3];
       _okButton.UseVisualStyleBackColor = true;
       _okButton.Click += (sender, e) => Close();
 
@@ -236,7 +236,7 @@ namespace Stalker_Mod_Manager
       Size = new Size(640, 396);
       ShowInTaskbar = false;
       StartPosition = FormStartPosition.CenterParent;
-      Text = _N_Localizer2015.Strings[57];
+      Text = Localizer.Strings[46];
       Experience.MakeDialogBody(this);
       Shown += (sender, e) => OnShown();
 

@@ -68,7 +68,7 @@ namespace Stalker_Mod_Manager
             _closeButton.Anchor = System.Windows.Forms.AnchorStyles.Left;
             _closeButton.Margin = new System.Windows.Forms.Padding(0);
             _closeButton.Size = new System.Drawing.Size(75, 23);
-            _closeButton.Text = Localizer.Strings.Close;
+            _closeButton.Text = Localizer.Strings[47];
             _closeButton.UseVisualStyleBackColor = true;
             _closeButton.Click += delegate(object _param1, System.EventArgs _param2) { OnClose(); };
             // 
@@ -92,7 +92,7 @@ namespace Stalker_Mod_Manager
             _contentsPanel.Controls.Add(_contentsView);
             _contentsPanel.Dock = System.Windows.Forms.DockStyle.Fill;
             _contentsPanel.Size = new System.Drawing.Size(235, 238);
-            _contentsPanel.Text = Localizer.Strings.Contents;
+            _contentsPanel.Text = Localizer.Strings[48];
             // 
             // _contentsView
             // 
@@ -109,7 +109,7 @@ namespace Stalker_Mod_Manager
             _deleteButton.Anchor = System.Windows.Forms.AnchorStyles.Left;
             _deleteButton.Margin = new System.Windows.Forms.Padding(0, 0, 28, 0);
             _deleteButton.Size = new System.Drawing.Size(75, 23);
-            _deleteButton.Text = Localizer.Strings.Delete;
+            _deleteButton.Text = Localizer.Strings[49];
             _deleteButton.UseVisualStyleBackColor = true;
             _deleteButton.Click += delegate(object _param1, System.EventArgs _param2) { OnDelete(); };
             // 
@@ -117,7 +117,7 @@ namespace Stalker_Mod_Manager
             // 
             _listPanel.Controls.Add(_listView);
             _listPanel.Dock = System.Windows.Forms.DockStyle.Fill;
-            _listPanel.Text = Localizer.Strings.Snapshots;
+            _listPanel.Text = Localizer.Strings[50];
             // 
             // _listView
             // 
@@ -138,7 +138,7 @@ namespace Stalker_Mod_Manager
             _loadButton.Anchor = System.Windows.Forms.AnchorStyles.Left;
             _loadButton.Margin = new System.Windows.Forms.Padding(0, 0, 28, 0);
             _loadButton.Size = new System.Drawing.Size(75, 23);
-            _loadButton.Text = Localizer.Strings.Load;
+            _loadButton.Text = Localizer.Strings[51];
             _loadButton.UseVisualStyleBackColor = true;
             _loadButton.Click += delegate(object _param1, System.EventArgs _param2) { OnLoad(); };
             // 
@@ -147,7 +147,7 @@ namespace Stalker_Mod_Manager
             _mainText.Dock = System.Windows.Forms.DockStyle.Top;
             _mainText.ForeColor = System.Drawing.Color.Navy;
             _mainText.Size = new System.Drawing.Size(472, 32);
-            _mainText.Text = Localizer.Strings.SnapshotsInfo;
+            _mainText.Text = Localizer.Strings[53];
             Experience.MakeDialogMain(_mainText);
             // 
             // _saveButton
@@ -155,7 +155,7 @@ namespace Stalker_Mod_Manager
             _saveButton.Anchor = System.Windows.Forms.AnchorStyles.Left;
             _saveButton.Margin = new System.Windows.Forms.Padding(0, 0, 7, 0);
             _saveButton.Size = new System.Drawing.Size(75, 23);
-            _saveButton.Text = Localizer.Strings.Save;
+            _saveButton.Text = Localizer.Strings[52];
             _saveButton.UseVisualStyleBackColor = true;
             _saveButton.Click += delegate(object _param1, System.EventArgs _param2) { OnSave(); };
             // 
@@ -181,7 +181,7 @@ namespace Stalker_Mod_Manager
             _selectionLabel.AutoSize = true;
             _selectionLabel.Anchor = System.Windows.Forms.AnchorStyles.Right;
             _selectionLabel.Margin = new System.Windows.Forms.Padding(0, 0, 7, 0);
-            _selectionLabel.Text = Localizer.Strings.Name;
+            _selectionLabel.Text = Localizer.Strings[37];
             // 
             // _selectionText
             // 
@@ -210,7 +210,7 @@ namespace Stalker_Mod_Manager
             MaximizeBox = false;
             ShowInTaskbar = false;
             StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            Text = Localizer.Strings.SnapshotsTitle;
+            Text = Localizer.Strings[54];
             Experience.MakeDialogBody(this);
             Controls.Add(_bodyPanel);
             Controls.Add(_commandPanel);

@@ -1,0 +1,8 @@
+namespace Stalker_Mod_Manager
+{
+  internal enum InstallationSource
+  {
+    Archive,
+    Directory
+  }
+}

@@ -1,0 +1,192 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Nemerle.Builtins;
+using Nemerle.Core;
+
+namespace Stalker_Mod_Manager
+{
+  /// <summary>
+  /// The main window: one tab for each game found, then the About tab.
+  /// </summary>
+  internal class MainForm : Form
+  {
+    private readonly App _app;
+    private readonly ISettings _settings;
+    private readonly TabControl _tabs;
+
+    public MainForm(App app, ISettings settings, list<IGamePolicy> games)
+    {
+      _app = app;
+      _settings = settings;
+
+      Text = Application.ProductName;
+      Size = settings.MainWindowSize;
+      StartPosition = FormStartPosition.CenterScreen;
+
+      _tabs = new TabControl { Dock = DockStyle.Fill };
+      foreach (var game in games)
+      {
+        _tabs.TabPages.Add(new GamePage(game));
+      }
+      _tabs.TabPages.Add(new AboutDialog());
+      Controls.Add(_tabs);
+
+      foreach (var page in GamePages)
+      {
+        if (page.Game.ShortName == settings.LastSelectedGame)
+        {
+          _tabs.SelectedTab = page;
+        }
+      }
+    }
+
+    private GamePage[] GamePages => _tabs.TabPages.OfType<GamePage>().ToArray();
+
+    protected override void OnShown(EventArgs e)
+    {
+      base.OnShown(e);
+
+      if (GamePages.Length == 0)
+      {
+        _ = MessageBox.Show(this, Localizer.Strings[12], Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
+      }
+
+      foreach (var page in GamePages)
+      {
+        page.SplitterDistance = page.Game.Settings.MainWindowSplitterDistance;
+        page.LoadMods(_app);
+      }
+    }
+
+    protected override void OnFormClosed(FormClosedEventArgs e)
+    {
+      _settings.MainWindowSize = WindowState == FormWindowState.Normal ? Size : RestoreBounds.Size;
+      if (_tabs.SelectedTab is GamePage selected)
+      {
+        _settings.LastSelectedGame = selected.Game.ShortName;
+      }
+      foreach (var page in GamePages)
+      {
+        page.Game.Settings.MainWindowSplitterDistance = page.SplitterDistance;
+      }
+
+      base.OnFormClosed(e);
+    }
+
+    /// <summary>
+    /// One game's tab: its mods on the left, the selected mod's description on the right.
+    /// </summary>
+    private sealed class GamePage : TabPage
+    {
+      public readonly IGamePolicy Game;
+
+      private readonly SplitContainer _split;
+      private readonly ModListView _modList;
+      private readonly ComboBox _viewSelector;
+      private readonly Label _nameText;
+      private readonly Label _versionText;
+      private readonly Label _authorText;
+      private readonly TextBox _descriptionText;
+      private readonly Label _urlText;
+
+      public GamePage(IGamePolicy game) : base(game.ShortName)
+      {
+        Game = game;
+
+        _modList = new ModListView { Dock = DockStyle.Fill, CompareMods = new ModComparison(game.ModComparer) };
+        _modList.SelectionChanged += (sender, e) => ShowSelection();
+
+        _viewSelector = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+        _viewSelector.Items.AddRange(new object[] { Localizer.Strings[21], Localizer.Strings[22], Localizer.Strings[23] });
+        _viewSelector.SelectedIndexChanged += (sender, e) =>
+        {
+          Game.Settings.ModListMode = _viewSelector.SelectedIndex;
+          _modList.ModViewType = (ModViewType)_viewSelector.SelectedIndex;
+        };
+        _viewSelector.SelectedIndex = game.Settings.ModListMode;
+
+        _nameText = new Label { AutoSize = true, UseMnemonic = false };
+        Experience.MakeDialogMain(_nameText);
+        _versionText = new Label { AutoSize = true, UseMnemonic = false };
+        _authorText = new Label { AutoSize = true, UseMnemonic = false };
+        var descriptionLabel = new Label { AutoSize = true, Text = Localizer.Strings[40] };
+        _descriptionText = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
+        _urlText = new Label { AutoSize = true, UseMnemonic = false };
+
+        var details = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 1, Padding = new Padding(6) };
+        details.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f));
+        foreach (Control control in new Control[] { _nameText, _versionText, _authorText, descriptionLabel, _descriptionText, _urlText })
+        {
+          details.RowStyles.Add(control == _descriptionText ? new RowStyle(SizeType.Percent, 100f) : new RowStyle());
+          details.Controls.Add(control);
+        }
+
+        _split = new SplitContainer { Dock = DockStyle.Fill };
+        _split.Panel1.Controls.Add(_modList);
+        _split.Panel1.Controls.Add(_viewSelector);
+        _split.Panel2.Controls.Add(details);
+        Controls.Add(_split);
+      }
+
+      public int SplitterDistance
+      {
+        get => _split.SplitterDistance;
+        set => _split.SplitterDistance = value;
+      }
+
+      /// <summary>
+      /// Lists the game's mods; the ones that could not be read are reported in one message.
+      /// </summary>
+      public void LoadMods(App app)
+      {
+        var failures = new System.Collections.Generic.List<string>();
+        foreach (var installed in app.LoadMods(Game))
+        {
+          if (installed is InstalledMod.Mod mod)
+          {
+            _modList.AddMod(mod.mod);
+          }
+          else if (installed is InstalledMod.Failure failure)
+          {
+            failures.Add(failure.message);
+          }
+        }
+
+        if (failures.Count > 0)
+        {
+          _ = MessageBox.Show(FindForm(), string.Join(Environment.NewLine, failures), Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        }
+      }
+
+      private void ShowSelection()
+      {
+        var mod = _modList.Selection is option<ModMetadata>.Some selected ? selected.val : null;
+        _nameText.Text = mod?.Name ?? "";
+        _versionText.Text = mod?.Version ?? "";
+        _authorText.Text = mod?.Author ?? "";
+        _descriptionText.Text = mod?.Description ?? "";
+        _urlText.Text = mod?.Url is option<string>.Some url ? url.val : "";
+      }
+    }
+
+    /// <summary>
+    /// Orders two mods by the game's priorities, which know each mod by its folder name.
+    /// </summary>
+    private sealed class ModComparison : Function<ModMetadata, ModMetadata, int>
+    {
+      private readonly ModPriorityComparer _comparer;
+
+      public ModComparison(ModPriorityComparer comparer)
+      {
+        _comparer = comparer;
+      }
+
+      public override int apply(ModMetadata a, ModMetadata b)
+      {
+        return _comparer.Compare(a.Folder, b.Folder);
+      }
+    }
+  }
+}
