@@ -1,8 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using Nemerle.Builtins;
+using Nemerle.Collections;
+using Nemerle.Core;
+using SharpCompress.Archives;
+using SharpCompress.Common;
 
 namespace Stalker_Mod_Manager
 {
@@ -43,6 +49,151 @@ namespace Stalker_Mod_Manager
       return dirs.Select(d => LoadMod(d.dir, d.isActive)).ToList();
     }
 
+    /// <summary>
+    /// Unpacks the archive into a scratch folder, installs the mod from there as Install does, named
+    /// after the archive unless it describes itself, and removes the folder again.
+    /// </summary>
+    public option<ModMetadata> InstallArchive(IGamePolicy game, string archive, Func<List<string>, string> chooseGameData,
+      Func<string, bool> confirm, Action<string> refuse)
+    {
+      var scratch = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+      try
+      {
+        Directory.CreateDirectory(scratch);
+        using (var unpacked = ArchiveFactory.Open(archive))
+        {
+          unpacked.WriteToDirectory(scratch, new ExtractionOptions { ExtractFullPath = true, Overwrite = true });
+        }
+        return Install(game, scratch, Path.GetFileNameWithoutExtension(archive), chooseGameData, confirm, refuse);
+      }
+      finally
+      {
+        DirectoryEx.SafeDelete(scratch);
+      }
+    }
+
+    /// <summary>
+    /// Installs the mod in the source folder as an inactive mod of the game. Its game data is the
+    /// folder named gamedata inside the source (chooseGameData picks one of several by their paths in
+    /// the source, null ends the command), or the source itself. Before anything is written, refuse
+    /// gets the reason why the mod is invalid, and confirm the question a questionable mod raises.
+    /// </summary>
+    public option<ModMetadata> Install(IGamePolicy game, string source, string defaultName, Func<List<string>, string> chooseGameData,
+      Func<string, bool> confirm, Action<string> refuse)
+    {
+      option<ModMetadata> none = option<ModMetadata>.None._N_constant_object;
+      var found = Directory.GetDirectories(source, "*", SearchOption.AllDirectories)
+        .Where(dir => string.Equals(Path.GetFileName(dir), "gamedata", StringComparison.OrdinalIgnoreCase))
+        .Select(dir => dir.Substring(source.Length).TrimStart(Path.DirectorySeparatorChar))
+        .ToList();
+      var chosen = found.Count == 0 ? "" : found.Count == 1 ? found[0] : chooseGameData(found);
+      if (chosen == null)
+      {
+        return none;
+      }
+      var gameData = Path.Combine(source, chosen);
+
+      // The description is the one beside the game data, if there is one.
+      var holder = chosen == "" ? source : Path.GetDirectoryName(gameData);
+      var described = File.Exists(Path.Combine(holder, "desc.xml")) ? new ModMetadata(holder, "", false) : null;
+      var name = described?.Name ?? defaultName;
+      option<string> gameVersion = described?.GameVersion ?? option<string>.None._N_constant_object;
+
+      var validity = Validate(game, name, gameVersion);
+      if (validity is ModValidity.Invalid invalid)
+      {
+        refuse(invalid.reason);
+        return none;
+      }
+      if (validity is ModValidity.Questionable questionable && !confirm(questionable.reason))
+      {
+        return none;
+      }
+
+      // A text file that the game holds becomes a patch of the original, any other file a copy.
+      var modDir = Path.Combine(game.InactiveModsPath, name);
+      Directory.CreateDirectory(modDir);
+      var installer = new ModInstaller();
+      var classifier = new FileClassifier();
+      var db = game.DB;
+      foreach (var file in Directory.GetFiles(gameData, "*", SearchOption.AllDirectories))
+      {
+        var path = file.Substring(gameData.Length).TrimStart(Path.DirectorySeparatorChar);
+        var original = classifier.IsTextFile(path) ? OpenOriginal(db, path) : null;
+        if (original != null)
+        {
+          installer.CreatePatch(original, file, Path.Combine(modDir, "patch", path));
+        }
+        else
+        {
+          var target = Path.Combine(modDir, "copy", path);
+          Directory.CreateDirectory(Path.GetDirectoryName(target));
+          File.Copy(file, target);
+        }
+      }
+
+      option<string> readme = option<string>.None._N_constant_object;
+      if (described?.ReadmePath is option<string>.Some readmePath && File.Exists(readmePath.val))
+      {
+        var copy = Path.Combine(modDir, Path.GetFileName(readmePath.val));
+        File.Copy(readmePath.val, copy, true);
+        readme = new option<string>.Some(copy);
+      }
+
+      var metaMap = new Hashtable<string, ModMetadata.Meta>();
+      metaMap.Add("en", new ModMetadata.Meta(described?.Author ?? "", described?.Description ?? "", gameVersion, name, readme,
+        described?.Url ?? option<string>.None._N_constant_object, described?.Version ?? ""));
+      var mod = new ModMetadata(modDir, name, false, metaMap, described?.Image ?? option<Bitmap>.None._N_constant_object);
+
+      game.ModComparer.Add(name);
+      SavePriorities(game);
+      return new option<ModMetadata>.Some(mod);
+    }
+
+    public void SavePriorities(IGamePolicy game)
+    {
+      _ = SafeSaver.Save(game.PrioritiesPath, new SaveAction(path =>
+      {
+        using (var writer = new StreamWriter(path))
+        {
+          game.ModComparer.Save(writer);
+        }
+      }));
+    }
+
+    private static ModValidity Validate(IGamePolicy game, string name, option<string> gameVersion)
+    {
+      if (name.Filter(char.IsLetter).Length == 0)
+      {
+        return new ModValidity.Invalid(Localizer.Strings[5]);
+      }
+      if (Directory.Exists(Path.Combine(game.ActiveModsPath, name)))
+      {
+        return new ModValidity.Invalid(Localizer.Strings[6]);
+      }
+      if (Directory.Exists(Path.Combine(game.InactiveModsPath, name)))
+      {
+        return new ModValidity.Invalid(Localizer.Strings[7]);
+      }
+      if (gameVersion is option<string>.Some version && !game.IsMatchingGameVersion(version.val))
+      {
+        return new ModValidity.Questionable(string.Format(Localizer.Strings[26], version.val, game.GameVersion));
+      }
+      return ModValidity.Valid.Instance;
+    }
+
+    private static Stream OpenOriginal(StalkerDB db, string path)
+    {
+      try
+      {
+        return db.OpenRead(path);
+      }
+      catch (Exception e) when (e is FileNotFoundException || e is DirectoryNotFoundException)
+      {
+        return null;
+      }
+    }
+
     private static InstalledMod LoadMod(string dir, bool isActive)
     {
       try
@@ -52,6 +203,21 @@ namespace Stalker_Mod_Manager
       catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is XmlException)
       {
         return new InstalledMod.Failure($"{Path.GetFileName(dir)}: {e.Message}");
+      }
+    }
+
+    private sealed class SaveAction : FunctionVoid<string>
+    {
+      private readonly Action<string> _action;
+
+      public SaveAction(Action<string> action)
+      {
+        _action = action;
+      }
+
+      public override void apply_void(string path)
+      {
+        _action(path);
       }
     }
   }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Nemerle.Builtins;
@@ -15,6 +17,7 @@ namespace Stalker_Mod_Manager
     private readonly App _app;
     private readonly ISettings _settings;
     private readonly TabControl _tabs;
+    private readonly ToolStripStatusLabel _status;
 
     public MainForm(App app, ISettings settings, list<IGamePolicy> games)
     {
@@ -28,10 +31,12 @@ namespace Stalker_Mod_Manager
       _tabs = new TabControl { Dock = DockStyle.Fill };
       foreach (var game in games)
       {
-        _tabs.TabPages.Add(new GamePage(game));
+        _tabs.TabPages.Add(new GamePage(this, game));
       }
       _tabs.TabPages.Add(new AboutDialog());
       Controls.Add(_tabs);
+      _status = new ToolStripStatusLabel();
+      Controls.Add(new StatusStrip { Items = { _status } });
 
       foreach (var page in GamePages)
       {
@@ -75,15 +80,108 @@ namespace Stalker_Mod_Manager
       base.OnFormClosed(e);
     }
 
+    private void ShowStatus(string text)
+    {
+      _status.Text = text;
+      Update();
+    }
+
+    /// <summary>
+    /// Asks for a folder or an archive and installs the mod in it as an inactive mod of the game.
+    /// </summary>
+    private void Install(GamePage page)
+    {
+      InstallationSource kind;
+      using (var sourceForm = new InstallationSourceForm())
+      {
+        if (sourceForm.ShowDialog(this) != DialogResult.OK)
+        {
+          return;
+        }
+        kind = sourceForm.InstallationSource;
+      }
+
+      string source;
+      if (kind == InstallationSource.Archive)
+      {
+        using (var dialog = new OpenFileDialog { Title = Localizer.Strings[30], Filter = Localizer.Strings[29] + "|*.7z;*.zip;*.rar", InitialDirectory = _settings.LastInstallSource })
+        {
+          if (dialog.ShowDialog(this) != DialogResult.OK)
+          {
+            return;
+          }
+          source = dialog.FileName;
+          _settings.LastInstallSource = Path.GetDirectoryName(source);
+        }
+      }
+      else
+      {
+        using (var dialog = new FolderBrowserDialog { Description = Localizer.Strings[31], SelectedPath = _settings.LastInstallSource })
+        {
+          if (dialog.ShowDialog(this) != DialogResult.OK)
+          {
+            return;
+          }
+          source = dialog.SelectedPath;
+          _settings.LastInstallSource = source;
+        }
+      }
+
+      bool Confirm(string question) =>
+        MessageBox.Show(this, question, Localizer.Strings[27], MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes;
+      void Refuse(string reason) =>
+        MessageBox.Show(this, reason, Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
+
+      ShowStatus(Localizer.Strings[18]);
+      try
+      {
+        var installed = kind == InstallationSource.Archive
+          ? _app.InstallArchive(page.Game, source, ChooseGameData, Confirm, Refuse)
+          : _app.Install(page.Game, source, Path.GetFileName(source), ChooseGameData, Confirm, Refuse);
+        if (installed is option<ModMetadata>.Some mod)
+        {
+          page.ModList.AddMod(mod.val);
+        }
+      }
+      catch (UnauthorizedAccessException)
+      {
+        _ = MessageBox.Show(this, Localizer.Strings[8], Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
+      }
+      finally
+      {
+        ShowStatus("");
+      }
+    }
+
+    /// <summary>
+    /// Lets the user pick one of several game data folders; null when cancelled.
+    /// </summary>
+    private string ChooseGameData(List<string> folders)
+    {
+      using (var form = new Form { Text = Localizer.Strings[11], ClientSize = new Size(360, 200), FormBorderStyle = FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterParent })
+      {
+        var list = new ListBox { Dock = DockStyle.Fill, DataSource = folders };
+        var ok = new Button { Text = Localizer.Strings[3], DialogResult = DialogResult.OK };
+        var cancel = new Button { Text = Localizer.Strings[14], DialogResult = DialogResult.Cancel };
+        var commands = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, FlowDirection = FlowDirection.RightToLeft, Controls = { cancel, ok } };
+        form.Controls.Add(list);
+        form.Controls.Add(new Label { Dock = DockStyle.Top, AutoSize = true, Text = Localizer.Strings[10] });
+        form.Controls.Add(commands);
+        form.AcceptButton = ok;
+        form.CancelButton = cancel;
+        return form.ShowDialog(this) == DialogResult.OK ? (string)list.SelectedItem : null;
+      }
+    }
+
     /// <summary>
     /// One game's tab: its mods on the left, the selected mod's description on the right.
     /// </summary>
     private sealed class GamePage : TabPage
     {
       public readonly IGamePolicy Game;
+      public readonly ModListView ModList;
 
       private readonly SplitContainer _split;
-      private readonly ModListView _modList;
       private readonly ComboBox _viewSelector;
       private readonly Label _nameText;
       private readonly Label _versionText;
@@ -91,19 +189,19 @@ namespace Stalker_Mod_Manager
       private readonly TextBox _descriptionText;
       private readonly Label _urlText;
 
-      public GamePage(IGamePolicy game) : base(game.ShortName)
+      public GamePage(MainForm form, IGamePolicy game) : base(game.ShortName)
       {
         Game = game;
 
-        _modList = new ModListView { Dock = DockStyle.Fill, CompareMods = new ModComparison(game.ModComparer) };
-        _modList.SelectionChanged += (sender, e) => ShowSelection();
+        ModList = new ModListView { Dock = DockStyle.Fill, CompareMods = new ModComparison(game.ModComparer) };
+        ModList.SelectionChanged += (sender, e) => ShowSelection();
 
         _viewSelector = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
         _viewSelector.Items.AddRange(new object[] { Localizer.Strings[21], Localizer.Strings[22], Localizer.Strings[23] });
         _viewSelector.SelectedIndexChanged += (sender, e) =>
         {
           Game.Settings.ModListMode = _viewSelector.SelectedIndex;
-          _modList.ModViewType = (ModViewType)_viewSelector.SelectedIndex;
+          ModList.ModViewType = (ModViewType)_viewSelector.SelectedIndex;
         };
         _viewSelector.SelectedIndex = game.Settings.ModListMode;
 
@@ -123,10 +221,15 @@ namespace Stalker_Mod_Manager
           details.Controls.Add(control);
         }
 
+        var install = new Button { AutoSize = true, Text = Localizer.Strings[20] };
+        install.Click += (sender, e) => form.Install(this);
+        var commands = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, Controls = { install } };
+
         _split = new SplitContainer { Dock = DockStyle.Fill };
-        _split.Panel1.Controls.Add(_modList);
+        _split.Panel1.Controls.Add(ModList);
         _split.Panel1.Controls.Add(_viewSelector);
         _split.Panel2.Controls.Add(details);
+        _split.Panel2.Controls.Add(commands);
         Controls.Add(_split);
       }
 
@@ -146,7 +249,7 @@ namespace Stalker_Mod_Manager
         {
           if (installed is InstalledMod.Mod mod)
           {
-            _modList.AddMod(mod.mod);
+            ModList.AddMod(mod.mod);
           }
           else if (installed is InstalledMod.Failure failure)
           {
@@ -162,7 +265,7 @@ namespace Stalker_Mod_Manager
 
       private void ShowSelection()
       {
-        var mod = _modList.Selection is option<ModMetadata>.Some selected ? selected.val : null;
+        var mod = ModList.Selection is option<ModMetadata>.Some selected ? selected.val : null;
         _nameText.Text = mod?.Name ?? "";
         _versionText.Text = mod?.Version ?? "";
         _authorText.Text = mod?.Author ?? "";

@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 
+using DiffPlex;
+
 using Nemerle;
 using Nemerle.Collections;
 using Nemerle.Core;
@@ -262,6 +264,57 @@ namespace Stalker_Mod_Manager {
           for (int i = 0; i < lines.Length; i++)
             lines[i] = reader.ReadLine();
           yield return new Edit.Insertion(lineNum, lines);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Writes the patch file that ExtractEdits reads: the edits that turn the game's original into
+    /// the mod's file, numbered by the original's lines as ApplyChanges counts them. Where n
+    /// original lines become m new ones, the first min(n, m) are changes, the rest deletions or one
+    /// insertion.
+    /// </summary>
+    public void CreatePatch(Stream original, string modFile, string patchFile)
+    {
+      string oldText;
+      using (var reader = new StreamReader(original, System.Text.Encoding.GetEncoding(1251)))
+        oldText = reader.ReadToEnd();
+      string newText = File.ReadAllText(modFile, System.Text.Encoding.GetEncoding(1251));
+      var diff = Differ.Instance.CreateCustomDiffs(oldText, newText, false, text => TextReaderExtension.Lines(new StringReader(text)).ToArray());
+
+      var changes = new List<Edit.Change>();
+      var deletions = new List<int>();
+      var insertions = new List<Edit.Insertion>();
+      foreach (var block in diff.DiffBlocks) {
+        int common = Math.Min(block.DeleteCountA, block.InsertCountB);
+        for (int k = 0; k < common; k++)
+          changes.Add(new Edit.Change(block.DeleteStartA + k, diff.PiecesNew[block.InsertStartB + k]));
+        for (int k = common; k < block.DeleteCountA; k++)
+          deletions.Add(block.DeleteStartA + k);
+        if (block.InsertCountB > common)
+          insertions.Add(new Edit.Insertion(block.DeleteStartA + common,
+            diff.PiecesNew.Skip(block.InsertStartB + common).Take(block.InsertCountB - common).ToArray()));
+      }
+
+      Directory.CreateDirectory(Path.GetDirectoryName(patchFile));
+      using (var writer = new StreamWriter(patchFile)) {
+        writer.WriteLine("// changes");
+        writer.WriteLine(changes.Count);
+        foreach (var change in changes) {
+          writer.WriteLine(change.LineNumber);
+          writer.WriteLine(change.Line);
+        }
+        writer.WriteLine("// deletions");
+        writer.WriteLine(deletions.Count);
+        foreach (int lineNum in deletions)
+          writer.WriteLine(lineNum);
+        writer.WriteLine("// insertions");
+        writer.WriteLine(insertions.Count);
+        foreach (var insertion in insertions) {
+          writer.WriteLine(insertion.LineNumber);
+          writer.WriteLine(insertion.Lines.Length);
+          foreach (string line in insertion.Lines)
+            writer.WriteLine(line);
         }
       }
     }

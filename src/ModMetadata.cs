@@ -104,6 +104,9 @@ namespace Stalker_Mod_Manager {
     public string Folder {
       get { return _folder; }
     }
+    public option<string> GameVersion {
+      get { return LocMeta.GameVersion; }
+    }
     public option<Bitmap> Image {
       get { return _image; }
     }
