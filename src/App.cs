@@ -150,9 +150,80 @@ namespace Stalker_Mod_Manager
       return new option<ModMetadata>.Some(mod);
     }
 
+    /// <summary>
+    /// Moves the mod among the enabled ones. Where it shares a copied file or a changed line with
+    /// an enabled mod that the priorities do not order yet, choosePriority says which of the two
+    /// (the new mod first) is given priority.
+    /// </summary>
+    public ModMetadata Enable(IGamePolicy game, ModMetadata mod, Func<ModMetadata, ModMetadata, ModChoice> choosePriority)
+    {
+      var modDir = Path.Combine(game.InactiveModsPath, mod.Folder);
+      var installer = new ModInstaller();
+      foreach (var otherDir in Directory.GetDirectories(game.ActiveModsPath))
+      {
+        var other = Path.GetFileName(otherDir);
+        var conflicts = installer.GetConflicts(modDir, otherDir);
+        if ((conflicts.CopyConflicts.Count > 0 || conflicts.PatchConflicts.Any(file => file.Field1 is list<Conflict>.Cons))
+            && game.ModComparer.Compare(mod.Folder, other) == 0)
+        {
+          if (choosePriority(mod, new ModMetadata(otherDir, other, true)) == ModChoice.First)
+          {
+            game.ModComparer.MakeGreaterThan(mod.Folder, other);
+          }
+          else
+          {
+            game.ModComparer.MakeGreaterThan(other, mod.Folder);
+          }
+        }
+      }
+      SavePriorities(game);
+      return Move(mod, game.InactiveModsPath, game.ActiveModsPath, true);
+    }
+
+    public ModMetadata Disable(IGamePolicy game, ModMetadata mod)
+    {
+      return Move(mod, game.ActiveModsPath, game.InactiveModsPath, false);
+    }
+
+    private static ModMetadata Move(ModMetadata mod, string from, string to, bool isActive)
+    {
+      var dir = Path.Combine(to, mod.Folder);
+      DirectoryEx.Move(Path.Combine(from, mod.Folder), dir);
+      return new ModMetadata(dir, mod.Folder, isActive);
+    }
+
+    public void Uninstall(IGamePolicy game, ModMetadata mod)
+    {
+      Directory.Delete(Path.Combine(mod.IsActive ? game.ActiveModsPath : game.InactiveModsPath, mod.Folder), true);
+      game.ModComparer.Remove(mod.Folder);
+      SavePriorities(game);
+    }
+
+    /// <summary>
+    /// True when mods are enabled and the game or its data folder changed since the last build.
+    /// </summary>
+    public bool NeedsBuild(IGamePolicy game)
+    {
+      return Directory.GetDirectories(game.ActiveModsPath).Length > 0 &&
+        (game.Settings.LastGameVersion != game.GameVersion || game.Settings.GameDataWriteDate != Directory.GetLastWriteTime(game.GamedataPath));
+    }
+
+    /// <summary>
+    /// Builds the game's data folder from the enabled mods, turns it on in fsgame.ltx and records
+    /// what it was built for.
+    /// </summary>
+    public void BuildGameData(IGamePolicy game, Action<float> advance, Action stop, Func<bool> isCancelled)
+    {
+      new ModInstaller().Install(game.GamedataPath, game.ActiveModsPath, game.DB, new HighestPriority(game.ModComparer),
+        new Program.ActionFunction<float>(advance), new Program.ActionFunction(stop), new Query(isCancelled));
+      game.Configure();
+      game.Settings.LastGameVersion = game.GameVersion;
+      game.Settings.GameDataWriteDate = Directory.GetLastWriteTime(game.GamedataPath);
+    }
+
     public void SavePriorities(IGamePolicy game)
     {
-      _ = SafeSaver.Save(game.PrioritiesPath, new SaveAction(path =>
+      _ = SafeSaver.Save(game.PrioritiesPath, new Program.ActionFunction<string>(path =>
       {
         using (var writer = new StreamWriter(path))
         {
@@ -206,18 +277,36 @@ namespace Stalker_Mod_Manager
       }
     }
 
-    private sealed class SaveAction : FunctionVoid<string>
+    /// <summary>
+    /// Picks the mod that the priorities rank highest of those given.
+    /// </summary>
+    private sealed class HighestPriority : Function<list<string>, string>
     {
-      private readonly Action<string> _action;
+      private readonly ModPriorityComparer _comparer;
 
-      public SaveAction(Action<string> action)
+      public HighestPriority(ModPriorityComparer comparer)
       {
-        _action = action;
+        _comparer = comparer;
       }
 
-      public override void apply_void(string path)
+      public override string apply(list<string> mods)
       {
-        _action(path);
+        return mods.Aggregate((best, mod) => _comparer.Compare(mod, best) > 0 ? mod : best);
+      }
+    }
+
+    private sealed class Query : Function<bool>
+    {
+      private readonly Func<bool> _query;
+
+      public Query(Func<bool> query)
+      {
+        _query = query;
+      }
+
+      public override bool apply()
+      {
+        return _query();
       }
     }
   }

@@ -18,6 +18,9 @@ namespace Stalker_Mod_Manager
     private readonly ISettings _settings;
     private readonly TabControl _tabs;
     private readonly ToolStripStatusLabel _status;
+    private readonly ToolStripProgressBar _progress;
+    private readonly ToolStripButton _cancel;
+    private volatile bool _cancelled;
 
     public MainForm(App app, ISettings settings, list<IGamePolicy> games)
     {
@@ -36,7 +39,10 @@ namespace Stalker_Mod_Manager
       _tabs.TabPages.Add(new AboutDialog());
       Controls.Add(_tabs);
       _status = new ToolStripStatusLabel();
-      Controls.Add(new StatusStrip { Items = { _status } });
+      _progress = new ToolStripProgressBar { Visible = false };
+      _cancel = new ToolStripButton(Localizer.Strings[14]) { Visible = false };
+      _cancel.Click += (sender, e) => _cancelled = true;
+      Controls.Add(new StatusStrip { Items = { _status, _progress, _cancel } });
 
       foreach (var page in GamePages)
       {
@@ -63,6 +69,7 @@ namespace Stalker_Mod_Manager
         page.SplitterDistance = page.Game.Settings.MainWindowSplitterDistance;
         page.LoadMods(_app);
       }
+      Build(GamePages.Where(page => _app.NeedsBuild(page.Game)));
     }
 
     protected override void OnFormClosed(FormClosedEventArgs e)
@@ -154,6 +161,92 @@ namespace Stalker_Mod_Manager
     }
 
     /// <summary>
+    /// Enables or disables the mod, shows its new state and builds the game's data again.
+    /// </summary>
+    private void SetEnabled(GamePage page, ModMetadata mod, bool enable)
+    {
+      ModChoice ChoosePriority(ModMetadata first, ModMetadata second)
+      {
+        using (var form = new PriorityChoiceForm(first.Name, second.Name))
+        {
+          _ = form.ShowDialog(this);
+          return form.ModChoice;
+        }
+      }
+
+      try
+      {
+        var moved = enable ? _app.Enable(page.Game, mod, ChoosePriority) : _app.Disable(page.Game, mod);
+        page.ModList.ReplaceMod(mod, moved);
+      }
+      catch (UnauthorizedAccessException)
+      {
+        _ = MessageBox.Show(this, Localizer.Strings[8], Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
+        return;
+      }
+      Build(new[] { page });
+    }
+
+    private void Uninstall(GamePage page, ModMetadata mod)
+    {
+      _app.Uninstall(page.Game, mod);
+      page.ModList.RemoveMod(mod);
+      if (mod.IsActive)
+      {
+        Build(new[] { page });
+      }
+    }
+
+    /// <summary>
+    /// Builds each game's data on a worker thread, one game after another, with the progress in
+    /// the status bar and the tabs locked until it ends.
+    /// </summary>
+    private void Build(IEnumerable<GamePage> pages)
+    {
+      var games = pages.Select(page => page.Game).ToList();
+      if (games.Count == 0)
+      {
+        return;
+      }
+
+      void Start()
+      {
+        _cancelled = false;
+        _tabs.Enabled = false;
+        _progress.Value = 0;
+        _progress.Visible = _cancel.Visible = true;
+        ShowStatus(Localizer.Strings[24]);
+      }
+      void Advance(float done) => ControlEx.Invoke(this, () => _progress.Value = (int)(done * _progress.Maximum));
+      void Stop()
+      {
+        _progress.Visible = _cancel.Visible = false;
+        _tabs.Enabled = true;
+        ShowStatus("");
+      }
+
+      new System.Threading.Thread(() =>
+      {
+        foreach (var game in games)
+        {
+          ControlEx.Invoke(this, Start);
+          try
+          {
+            _app.BuildGameData(game, Advance, () => ControlEx.Invoke(this, Stop), () => _cancelled);
+          }
+          catch (UnauthorizedAccessException)
+          {
+            ControlEx.Invoke(this, () =>
+            {
+              Stop();
+              _ = MessageBox.Show(this, Localizer.Strings[8], Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
+            });
+          }
+        }
+      }) { IsBackground = true }.Start();
+    }
+
+    /// <summary>
     /// Lets the user pick one of several game data folders; null when cancelled.
     /// </summary>
     private string ChooseGameData(List<string> folders)
@@ -188,6 +281,9 @@ namespace Stalker_Mod_Manager
       private readonly Label _authorText;
       private readonly TextBox _descriptionText;
       private readonly Label _urlText;
+      private readonly CheckBox _enabled;
+      private readonly Button _uninstall;
+      private bool _showingSelection;
 
       public GamePage(MainForm form, IGamePolicy game) : base(game.ShortName)
       {
@@ -223,7 +319,23 @@ namespace Stalker_Mod_Manager
 
         var install = new Button { AutoSize = true, Text = Localizer.Strings[20] };
         install.Click += (sender, e) => form.Install(this);
-        var commands = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, Controls = { install } };
+        _enabled = new CheckBox { AutoSize = true, Text = Localizer.Strings[19], Enabled = false };
+        _enabled.CheckedChanged += (sender, e) =>
+        {
+          if (!_showingSelection && ModList.Selection is option<ModMetadata>.Some selected)
+          {
+            form.SetEnabled(this, selected.val, _enabled.Checked);
+          }
+        };
+        _uninstall = new Button { AutoSize = true, Text = Localizer.Strings[25], Enabled = false };
+        _uninstall.Click += (sender, e) =>
+        {
+          if (ModList.Selection is option<ModMetadata>.Some selected)
+          {
+            form.Uninstall(this, selected.val);
+          }
+        };
+        var commands = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, Controls = { _enabled, install, _uninstall } };
 
         _split = new SplitContainer { Dock = DockStyle.Fill };
         _split.Panel1.Controls.Add(ModList);
@@ -271,6 +383,10 @@ namespace Stalker_Mod_Manager
         _authorText.Text = mod?.Author ?? "";
         _descriptionText.Text = mod?.Description ?? "";
         _urlText.Text = mod?.Url is option<string>.Some url ? url.val : "";
+        _showingSelection = true;
+        _enabled.Checked = mod?.IsActive ?? false;
+        _showingSelection = false;
+        _enabled.Enabled = _uninstall.Enabled = !(mod is null);
       }
     }
 

@@ -347,7 +347,7 @@ namespace Stalker_Mod_Manager
     /// <summary>
     /// Wraps an Action as a Nemerle void function for APIs that take Nemerle function objects.
     /// </summary>
-    private sealed class ActionFunction : Nemerle.Builtins.FunctionVoid
+    internal sealed class ActionFunction : Nemerle.Builtins.FunctionVoid
     {
       public ActionFunction(Action action)
       {
@@ -362,7 +362,7 @@ namespace Stalker_Mod_Manager
       private readonly Action _action;
     }
 
-    private sealed class ActionFunction<TArg> : Nemerle.Builtins.FunctionVoid<TArg>
+    internal sealed class ActionFunction<TArg> : Nemerle.Builtins.FunctionVoid<TArg>
     {
       public ActionFunction(Action<TArg> action)
       {
