@@ -17,6 +17,9 @@ namespace Stalker_Mod_Manager
   /// </summary>
   internal class App
   {
+    private const string ModsFile = "mods.txt";
+    private const string SavesFolder = "saves";
+
     private readonly ISettings _settings;
 
     public App(ISettings settings)
@@ -219,6 +222,125 @@ namespace Stalker_Mod_Manager
       game.Configure();
       game.Settings.LastGameVersion = game.GameVersion;
       game.Settings.GameDataWriteDate = Directory.GetLastWriteTime(game.GamedataPath);
+    }
+
+    /// <summary>
+    /// The game's snapshots, each with the time it was made.
+    /// </summary>
+    public list<Nemerle.Builtins.Tuple<string, DateTime>> ListSnapshots(IGamePolicy game)
+    {
+      Directory.CreateDirectory(game.SnapshotsPath);
+      list<Nemerle.Builtins.Tuple<string, DateTime>> snapshots = list<Nemerle.Builtins.Tuple<string, DateTime>>.Nil._N_constant_object;
+      foreach (var dir in Directory.GetDirectories(game.SnapshotsPath))
+      {
+        snapshots = new list<Nemerle.Builtins.Tuple<string, DateTime>>.Cons(
+          new Nemerle.Builtins.Tuple<string, DateTime>(Path.GetFileName(dir), Directory.GetCreationTime(dir)), snapshots);
+      }
+      return snapshots;
+    }
+
+    /// <summary>
+    /// Keeps the names of the enabled mods, the saved games and the game's settings file in the
+    /// snapshot's folder.
+    /// </summary>
+    public void SaveSnapshot(IGamePolicy game, string name)
+    {
+      var dir = Path.Combine(game.SnapshotsPath, name);
+      Directory.CreateDirectory(dir);
+      File.WriteAllLines(Path.Combine(dir, ModsFile), Directory.GetDirectories(game.ActiveModsPath).Select(Path.GetFileName));
+      if (Directory.Exists(game.GameSavesPath))
+      {
+        DirectoryEx.Copy(game.GameSavesPath, Path.Combine(dir, SavesFolder));
+      }
+      if (File.Exists(game.GameSettingsPath))
+      {
+        File.Copy(game.GameSettingsPath, Path.Combine(dir, Path.GetFileName(game.GameSettingsPath)));
+      }
+    }
+
+    /// <summary>
+    /// Enables exactly the snapshot's mods that are still installed, as Enable does, and puts its
+    /// saved games and settings file back. Yields each mod whose state changed, before and after.
+    /// </summary>
+    public List<(ModMetadata Old, ModMetadata New)> LoadSnapshot(IGamePolicy game, string name, Func<ModMetadata, ModMetadata, ModChoice> choosePriority)
+    {
+      var dir = Path.Combine(game.SnapshotsPath, name);
+      var wanted = new HashSet<string>(File.ReadAllLines(Path.Combine(dir, ModsFile)));
+      var mods = LoadMods(game).OfType<InstalledMod.Mod>().Select(installed => installed.mod).ToList();
+      var changed = mods.Where(mod => mod.IsActive && !wanted.Contains(mod.Folder)).Select(mod => (mod, Disable(game, mod))).ToList();
+      changed.AddRange(mods.Where(mod => !mod.IsActive && wanted.Contains(mod.Folder)).Select(mod => (mod, Enable(game, mod, choosePriority))).ToList());
+
+      DirectoryEx.SafeDelete(game.GameSavesPath);
+      if (Directory.Exists(Path.Combine(dir, SavesFolder)))
+      {
+        DirectoryEx.Copy(Path.Combine(dir, SavesFolder), game.GameSavesPath);
+      }
+      var settingsFile = Path.Combine(dir, Path.GetFileName(game.GameSettingsPath));
+      if (File.Exists(settingsFile))
+      {
+        File.Copy(settingsFile, game.GameSettingsPath, true);
+      }
+      return changed;
+    }
+
+    public void DeleteSnapshot(IGamePolicy game, string name)
+    {
+      DirectoryEx.SafeDelete(Path.Combine(game.SnapshotsPath, name));
+    }
+
+    /// <summary>
+    /// What the snapshot holds: its mods, its saved games and its settings file, one group each.
+    /// </summary>
+    public list<Nemerle.Builtins.Tuple<string, list<string>>> GetSnapshotContents(IGamePolicy game, string name)
+    {
+      var dir = Path.Combine(game.SnapshotsPath, name);
+      var saves = Path.Combine(dir, SavesFolder);
+      var settingsFile = Path.GetFileName(game.GameSettingsPath);
+      var groups = new[]
+      {
+        (Localizer.Strings[58], File.ReadAllLines(Path.Combine(dir, ModsFile))),
+        (Localizer.Strings[59], Directory.Exists(saves) ? Directory.GetFiles(saves).Select(Path.GetFileName).ToArray() : new string[0]),
+        (Localizer.Strings[60], File.Exists(Path.Combine(dir, settingsFile)) ? new[] { settingsFile } : new string[0])
+      };
+      list<Nemerle.Builtins.Tuple<string, list<string>>> contents = list<Nemerle.Builtins.Tuple<string, list<string>>>.Nil._N_constant_object;
+      foreach (var group in Enumerable.Reverse(groups))
+      {
+        list<string> items = list<string>.Nil._N_constant_object;
+        foreach (var item in Enumerable.Reverse(group.Item2))
+        {
+          items = new list<string>.Cons(item, items);
+        }
+        contents = new list<Nemerle.Builtins.Tuple<string, list<string>>>.Cons(new Nemerle.Builtins.Tuple<string, list<string>>(group.Item1, items), contents);
+      }
+      return contents;
+    }
+
+    /// <summary>
+    /// The conflicts between two mods as the conflict details show them: the files both copy, and
+    /// each line both change with the line of each mod.
+    /// </summary>
+    public string DescribeConflicts(IGamePolicy game, ModMetadata mod1, ModMetadata mod2)
+    {
+      string Dir(ModMetadata mod) => Path.Combine(mod.IsActive ? game.ActiveModsPath : game.InactiveModsPath, mod.Folder);
+      var conflicts = new ModInstaller().GetConflicts(Dir(mod1), Dir(mod2));
+      var text = new System.Text.StringBuilder();
+      text.AppendLine(string.Format(Localizer.Strings[33], mod1.Name, mod2.Name)).AppendLine();
+      text.AppendLine(Localizer.Strings[34]);
+      foreach (var file in conflicts.CopyConflicts)
+      {
+        text.AppendLine(file);
+      }
+      text.AppendLine().AppendLine(Localizer.Strings[35]);
+      foreach (var file in conflicts.PatchConflicts)
+      {
+        text.AppendLine(file.Field0);
+        foreach (var conflict in file.Field1)
+        {
+          text.AppendLine(string.Format(Localizer.Strings[36], conflict.LineNumber));
+          text.AppendLine("(1) " + conflict.Line1).AppendLine("(2) " + conflict.Line2);
+        }
+      }
+      return text.ToString();
     }
 
     public void SavePriorities(IGamePolicy game)

@@ -20,7 +20,7 @@ namespace Stalker_Mod_Manager
 
     /// <summary>
     /// Each key maps to (translated, index). Repeated keys are skipped by the Contains check, so
-    /// one index serves every use of a text. The indices 0 to 56 must stay dense, because the array
+    /// one index serves every use of a text. The indices 0 to 61 must stay dense, because the array
     /// size comes from the key count.
     /// </summary>
     private static void FillStringMap (Hashtable<string, Entry> map)
@@ -222,6 +222,21 @@ namespace Stalker_Mod_Manager
 
       if (!map.Contains ("License"))
         map.Add ("License", new Entry (false, 56));
+
+      if (!map.Contains ("&Snapshots..."))
+        map.Add ("&Snapshots...", new Entry (false, 57));
+
+      if (!map.Contains ("Mods"))
+        map.Add ("Mods", new Entry (false, 58));
+
+      if (!map.Contains ("Saved Games"))
+        map.Add ("Saved Games", new Entry (false, 59));
+
+      if (!map.Contains ("Settings"))
+        map.Add ("Settings", new Entry (false, 60));
+
+      if (!map.Contains ("&Readme..."))
+        map.Add ("&Readme...", new Entry (false, 61));
     }
 
 
@@ -234,7 +249,7 @@ namespace Stalker_Mod_Manager
 
 
 
-      // The size is the number of distinct keys, 57, which matches the highest index, 56, plus
+      // The size is the number of distinct keys, 62, which matches the highest index, 61, plus
       // one.
       Strings = new string [map.Count];
 

@@ -165,15 +165,6 @@ namespace Stalker_Mod_Manager
     /// </summary>
     private void SetEnabled(GamePage page, ModMetadata mod, bool enable)
     {
-      ModChoice ChoosePriority(ModMetadata first, ModMetadata second)
-      {
-        using (var form = new PriorityChoiceForm(first.Name, second.Name))
-        {
-          _ = form.ShowDialog(this);
-          return form.ModChoice;
-        }
-      }
-
       try
       {
         var moved = enable ? _app.Enable(page.Game, mod, ChoosePriority) : _app.Disable(page.Game, mod);
@@ -185,6 +176,63 @@ namespace Stalker_Mod_Manager
         return;
       }
       Build(new[] { page });
+    }
+
+    private ModChoice ChoosePriority(ModMetadata first, ModMetadata second)
+    {
+      using (var form = new PriorityChoiceForm(first.Name, second.Name))
+      {
+        _ = form.ShowDialog(this);
+        return form.ModChoice;
+      }
+    }
+
+    private void ShowSnapshots(GamePage page)
+    {
+      var game = page.Game;
+      using (var form = new SnapshotsForm())
+      {
+        void Refresh() => form.Snapshots = _app.ListSnapshots(game);
+
+        form.SaveSnapshot = new Program.ActionFunction<string>(name =>
+        {
+          _app.SaveSnapshot(game, name);
+          Refresh();
+        });
+        form.LoadSnapshot = new Program.ActionFunction<string>(name =>
+        {
+          foreach (var (old, loaded) in _app.LoadSnapshot(game, name, ChoosePriority))
+          {
+            page.ModList.ReplaceMod(old, loaded);
+          }
+          Build(new[] { page });
+          Refresh();
+        });
+        form.DeleteSnapshot = new Program.ActionFunction<string>(name =>
+        {
+          _app.DeleteSnapshot(game, name);
+          Refresh();
+        });
+        form.GetContents = new SnapshotContents(name => _app.GetSnapshotContents(game, name));
+        Refresh();
+        _ = form.ShowDialog(this);
+      }
+    }
+
+    /// <summary>
+    /// Shows what two mods both change, for a line of the diagram.
+    /// </summary>
+    private void ShowConflicts(GamePage page, ModMetadata mod1, ModMetadata mod2)
+    {
+      using (var form = new Form { Text = Localizer.Strings[32], ClientSize = new Size(480, 320), MinimizeBox = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterParent })
+      {
+        var ok = new Button { Text = Localizer.Strings[3], DialogResult = DialogResult.OK };
+        form.Controls.Add(new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false, Text = _app.DescribeConflicts(page.Game, mod1, mod2) });
+        form.Controls.Add(new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, FlowDirection = FlowDirection.RightToLeft, Controls = { ok } });
+        form.AcceptButton = ok;
+        form.CancelButton = ok;
+        _ = form.ShowDialog(this);
+      }
     }
 
     private void Uninstall(GamePage page, ModMetadata mod)
@@ -283,6 +331,7 @@ namespace Stalker_Mod_Manager
       private readonly Label _urlText;
       private readonly CheckBox _enabled;
       private readonly Button _uninstall;
+      private readonly Button _readme;
       private bool _showingSelection;
 
       public GamePage(MainForm form, IGamePolicy game) : base(game.ShortName)
@@ -335,7 +384,21 @@ namespace Stalker_Mod_Manager
             form.Uninstall(this, selected.val);
           }
         };
-        var commands = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, Controls = { _enabled, install, _uninstall } };
+        var snapshots = new Button { AutoSize = true, Text = Localizer.Strings[57] };
+        snapshots.Click += (sender, e) => form.ShowSnapshots(this);
+        _readme = new Button { AutoSize = true, Text = Localizer.Strings[61], Enabled = false };
+        _readme.Click += (sender, e) =>
+        {
+          if (ModList.Selection is option<ModMetadata>.Some selected)
+          {
+            using (var readme = new ReadmeDisplayForm(selected.val))
+            {
+              _ = readme.ShowDialog(form);
+            }
+          }
+        };
+        ModList.DisplayConflict = new ConflictDisplay((mod1, mod2) => form.ShowConflicts(this, mod1, mod2));
+        var commands = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, Controls = { _enabled, install, _uninstall, snapshots, _readme } };
 
         _split = new SplitContainer { Dock = DockStyle.Fill };
         _split.Panel1.Controls.Add(ModList);
@@ -387,6 +450,37 @@ namespace Stalker_Mod_Manager
         _enabled.Checked = mod?.IsActive ?? false;
         _showingSelection = false;
         _enabled.Enabled = _uninstall.Enabled = !(mod is null);
+        _readme.Enabled = mod?.ReadmePath is option<string>.Some;
+      }
+    }
+
+    private sealed class SnapshotContents : Function<string, list<Nemerle.Builtins.Tuple<string, list<string>>>>
+    {
+      private readonly Func<string, list<Nemerle.Builtins.Tuple<string, list<string>>>> _contents;
+
+      public SnapshotContents(Func<string, list<Nemerle.Builtins.Tuple<string, list<string>>>> contents)
+      {
+        _contents = contents;
+      }
+
+      public override list<Nemerle.Builtins.Tuple<string, list<string>>> apply(string name)
+      {
+        return _contents(name);
+      }
+    }
+
+    private sealed class ConflictDisplay : FunctionVoid<ModMetadata, ModMetadata>
+    {
+      private readonly Action<ModMetadata, ModMetadata> _display;
+
+      public ConflictDisplay(Action<ModMetadata, ModMetadata> display)
+      {
+        _display = display;
+      }
+
+      public override void apply_void(ModMetadata mod1, ModMetadata mod2)
+      {
+        _display(mod1, mod2);
       }
     }
 

@@ -9,59 +9,16 @@ namespace Stalker_Mod_Manager.Tests
 {
   public class BuildTests
   {
-    private const string Original = "[actor]\r\nhealth = 1.0\r\npower = 1.0\r\nsatiety = 1.0\r\nradiation = 0.0\r\njump_speed = 6\r\nwalk_accel = 15\r\nrun_coef = 2.1\r\nmax_weight = 50\r\n";
-
-    /// <summary>
-    /// A copy of the stand-in game, with its mods and priorities kept in the same scratch folder.
-    /// </summary>
-    private sealed class Setup : IDisposable
-    {
-      public readonly TempDir Dir = new TempDir();
-      public readonly App App = new App(new Settings());
-      public readonly SocGamePolicy Game;
-
-      public Setup()
-      {
-        DirectoryEx.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "game"), Dir["game"]);
-        Directory.CreateDirectory(Dir["priorities"]);
-        Game = new SocGamePolicy(StalkerDB.Type.SoC, Dir["game"] + Path.DirectorySeparatorChar, "1.0006", Dir.Path, new GamePageSettings());
-        App.LoadMods(Game);
-      }
-
-      public ModMetadata Install(string name, string from, string to)
-      {
-        Dir.Write($"{name}/gamedata/config/system.ltx", Original.Replace(from, to));
-        Dir.Write($"{name}/gamedata/textures/{name}.dds", name);
-        return Option.UnSome(App.Install(Game, Dir[name], name, null, null, null));
-      }
-
-      public ModMetadata Enable(ModMetadata mod, ModChoice choice = ModChoice.First)
-      {
-        var enabled = App.Enable(Game, mod, (first, second) => choice);
-        Build();
-        return enabled;
-      }
-
-      public void Build()
-      {
-        App.BuildGameData(Game, done => { }, () => { }, () => false);
-      }
-
-      public string GameFile(string path) => File.ReadAllText(Path.Combine(Game.GamedataPath, path));
-
-      public void Dispose() => Dir.Dispose();
-    }
-
     [Fact]
     public void Enable_TwoModsOnDifferentLines_PutsBothEditsIntoTheGamesFile_AndTurnsTheGameDataOn()
     {
-      using (var setup = new Setup())
+      using (var setup = new GameSetup())
       {
         var a = setup.Enable(setup.Install("a", "health = 1.0", "health = 2.0"));
         setup.Enable(setup.Install("b", "power = 1.0", "power = 3.0"), choice: ModChoice.Second);
 
         Assert.True(a.IsActive);
-        Assert.Equal(Original.Replace("health = 1.0", "health = 2.0").Replace("power = 1.0", "power = 3.0").Replace("\r\n", "\n"),
+        Assert.Equal(GameSetup.Original.Replace("health = 1.0", "health = 2.0").Replace("power = 1.0", "power = 3.0").Replace("\r\n", "\n"),
           setup.GameFile("config/system.ltx"));
         Assert.Equal("b", setup.GameFile("textures/b.dds"));
         Assert.Equal(0, setup.Game.ModComparer.Compare("a", "b"));
@@ -73,7 +30,7 @@ namespace Stalker_Mod_Manager.Tests
     [Fact]
     public void Enable_TwoModsOnOneLine_AsksOnce_AndTheModGivenPriorityWins()
     {
-      using (var setup = new Setup())
+      using (var setup = new GameSetup())
       {
         var asked = new List<string>();
         setup.Enable(setup.Install("a", "health = 1.0", "health = 2.0"));
@@ -94,7 +51,7 @@ namespace Stalker_Mod_Manager.Tests
     [Fact]
     public void DisableAndUninstall_TakeTheModsFilesOut()
     {
-      using (var setup = new Setup())
+      using (var setup = new GameSetup())
       {
         var a = setup.Enable(setup.Install("a", "health = 1.0", "health = 2.0"));
         var b = setup.Enable(setup.Install("b", "power = 1.0", "power = 3.0"));
@@ -119,7 +76,7 @@ namespace Stalker_Mod_Manager.Tests
     [Fact]
     public void NeedsBuild_WhenTheGameVersionOrTheGameDataChangedWhileModsAreEnabled()
     {
-      using (var setup = new Setup())
+      using (var setup = new GameSetup())
       {
         Assert.False(setup.App.NeedsBuild(setup.Game));
         setup.Enable(setup.Install("a", "health = 1.0", "health = 2.0"));

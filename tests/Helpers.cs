@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Nemerle.Builtins;
+using Nemerle.Core;
 
 namespace Stalker_Mod_Manager.Tests
 {
@@ -69,5 +70,52 @@ namespace Stalker_Mod_Manager.Tests
       public A1(Action<A> f) { _f = f; }
       public override void apply_void(A a) => _f(a);
     }
+  }
+
+  /// <summary>
+  /// A copy of the stand-in game, with its mods and priorities kept in the same scratch folder.
+  /// </summary>
+  internal sealed class GameSetup : IDisposable
+  {
+    public const string Original = "[actor]\r\nhealth = 1.0\r\npower = 1.0\r\nsatiety = 1.0\r\nradiation = 0.0\r\njump_speed = 6\r\nwalk_accel = 15\r\nrun_coef = 2.1\r\nmax_weight = 50\r\n";
+
+    public readonly TempDir Dir = new TempDir();
+    public readonly App App = new App(new Settings());
+    public readonly SocGamePolicy Game;
+
+    public GameSetup()
+    {
+      DirectoryEx.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "game"), Dir["game"]);
+      Directory.CreateDirectory(Dir["priorities"]);
+      Game = new SocGamePolicy(StalkerDB.Type.SoC, Dir["game"] + Path.DirectorySeparatorChar, "1.0006", Dir.Path, new GamePageSettings());
+      App.LoadMods(Game);
+    }
+
+    /// <summary>
+    /// Installs a mod that changes one line of system.ltx and copies one texture, its own unless
+    /// another is named.
+    /// </summary>
+    public ModMetadata Install(string name, string from, string to, string texture = null)
+    {
+      Dir.Write($"{name}/gamedata/config/system.ltx", Original.Replace(from, to));
+      Dir.Write($"{name}/gamedata/textures/{texture ?? name}.dds", name);
+      return Option.UnSome(App.Install(Game, Dir[name], name, null, null, null));
+    }
+
+    public ModMetadata Enable(ModMetadata mod, ModChoice choice = ModChoice.First)
+    {
+      var enabled = App.Enable(Game, mod, (first, second) => choice);
+      Build();
+      return enabled;
+    }
+
+    public void Build()
+    {
+      App.BuildGameData(Game, done => { }, () => { }, () => false);
+    }
+
+    public string GameFile(string path) => File.ReadAllText(Path.Combine(Game.GamedataPath, path));
+
+    public void Dispose() => Dir.Dispose();
   }
 }
