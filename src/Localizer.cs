@@ -211,8 +211,8 @@ namespace Stalker_Mod_Manager
       if (!map.Contains ("Save"))
         map.Add ("Save", new Entry (false, 52));
 
-      if (!map.Contains ("A snapshot keeps the enabled mods, the saved games and the game settings, so that they can be restored later."))
-        map.Add ("A snapshot keeps the enabled mods, the saved games and the game settings, so that they can be restored later.", new Entry (false, 53));
+      if (!map.Contains ("A snapshot keeps the enabled mods, the saved games and the settings."))
+        map.Add ("A snapshot keeps the enabled mods, the saved games and the settings.", new Entry (false, 53));
 
       if (!map.Contains ("Game Snapshots"))
         map.Add ("Game Snapshots", new Entry (false, 54));

@@ -393,6 +393,8 @@ namespace Stalker_Mod_Manager
           {
             using (var readme = new ReadmeDisplayForm(selected.val))
             {
+              // Mono docks none of the controls of a sizable form that sizes itself.
+              readme.AutoSize = false;
               _ = readme.ShowDialog(form);
             }
           }

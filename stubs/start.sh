@@ -20,6 +20,6 @@ Microsoft.Win32.Registry.SetValue(@\"$key\STALKER-SHOC\", \"InstallVers\", \"1.0
 Microsoft.Win32.Registry.SetValue(@\"$key\STALKER-SHOC\", \"InstallLang\", \"en\");
 Microsoft.Win32.Registry.SetValue(@\"$key\STALKER-STCS\", \"InstallPath\", \"$games/cs\");
 Microsoft.Win32.Registry.SetValue(@\"$key\STALKER-STCS\", \"InstallVers\", \"1.5.10\");
-"
+" 2>/dev/null || true  # csharp writes the values, then at times fails on its way out
 export MONO_IOMAP=all
 exec mono "$here/../src/bin/Debug/net48/SmartModManager.exe" "$@"
