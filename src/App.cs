@@ -195,9 +195,14 @@ namespace Stalker_Mod_Manager
       return new ModMetadata(dir, mod.Folder, isActive);
     }
 
+    private static string ModDir(IGamePolicy game, ModMetadata mod)
+    {
+      return Path.Combine(mod.IsActive ? game.ActiveModsPath : game.InactiveModsPath, mod.Folder);
+    }
+
     public void Uninstall(IGamePolicy game, ModMetadata mod)
     {
-      Directory.Delete(Path.Combine(mod.IsActive ? game.ActiveModsPath : game.InactiveModsPath, mod.Folder), true);
+      Directory.Delete(ModDir(game, mod), true);
       game.ModComparer.Remove(mod.Folder);
       SavePriorities(game);
     }
@@ -230,13 +235,9 @@ namespace Stalker_Mod_Manager
     public list<Nemerle.Builtins.Tuple<string, DateTime>> ListSnapshots(IGamePolicy game)
     {
       Directory.CreateDirectory(game.SnapshotsPath);
-      list<Nemerle.Builtins.Tuple<string, DateTime>> snapshots = list<Nemerle.Builtins.Tuple<string, DateTime>>.Nil._N_constant_object;
-      foreach (var dir in Directory.GetDirectories(game.SnapshotsPath))
-      {
-        snapshots = new list<Nemerle.Builtins.Tuple<string, DateTime>>.Cons(
-          new Nemerle.Builtins.Tuple<string, DateTime>(Path.GetFileName(dir), Directory.GetCreationTime(dir)), snapshots);
-      }
-      return snapshots;
+      return ModInstaller.MakeList(Directory.GetDirectories(game.SnapshotsPath)
+        .Select(dir => new Nemerle.Builtins.Tuple<string, DateTime>(Path.GetFileName(dir), Directory.GetCreationTime(dir)))
+        .ToList());
     }
 
     /// <summary>
@@ -302,17 +303,9 @@ namespace Stalker_Mod_Manager
         (Localizer.Strings[59], Directory.Exists(saves) ? Directory.GetFiles(saves).Select(Path.GetFileName).ToArray() : new string[0]),
         (Localizer.Strings[60], File.Exists(Path.Combine(dir, settingsFile)) ? new[] { settingsFile } : new string[0])
       };
-      list<Nemerle.Builtins.Tuple<string, list<string>>> contents = list<Nemerle.Builtins.Tuple<string, list<string>>>.Nil._N_constant_object;
-      foreach (var group in Enumerable.Reverse(groups))
-      {
-        list<string> items = list<string>.Nil._N_constant_object;
-        foreach (var item in Enumerable.Reverse(group.Item2))
-        {
-          items = new list<string>.Cons(item, items);
-        }
-        contents = new list<Nemerle.Builtins.Tuple<string, list<string>>>.Cons(new Nemerle.Builtins.Tuple<string, list<string>>(group.Item1, items), contents);
-      }
-      return contents;
+      return ModInstaller.MakeList(groups
+        .Select(group => new Nemerle.Builtins.Tuple<string, list<string>>(group.Item1, ModInstaller.MakeList(group.Item2)))
+        .ToList());
     }
 
     /// <summary>
@@ -321,8 +314,7 @@ namespace Stalker_Mod_Manager
     /// </summary>
     public string DescribeConflicts(IGamePolicy game, ModMetadata mod1, ModMetadata mod2)
     {
-      string Dir(ModMetadata mod) => Path.Combine(mod.IsActive ? game.ActiveModsPath : game.InactiveModsPath, mod.Folder);
-      var conflicts = new ModInstaller().GetConflicts(Dir(mod1), Dir(mod2));
+      var conflicts = new ModInstaller().GetConflicts(ModDir(game, mod1), ModDir(game, mod2));
       var text = new System.Text.StringBuilder();
       text.AppendLine(string.Format(Localizer.Strings[33], mod1.Name, mod2.Name)).AppendLine();
       text.AppendLine(Localizer.Strings[34]);

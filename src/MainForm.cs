@@ -61,7 +61,7 @@ namespace Stalker_Mod_Manager
 
       if (GamePages.Length == 0)
       {
-        _ = MessageBox.Show(this, Localizer.Strings[12], Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
+        ShowError(Localizer.Strings[12]);
       }
 
       foreach (var page in GamePages)
@@ -85,6 +85,11 @@ namespace Stalker_Mod_Manager
       }
 
       base.OnFormClosed(e);
+    }
+
+    private void ShowError(string text)
+    {
+      _ = MessageBox.Show(this, text, Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
     }
 
     private void ShowStatus(string text)
@@ -136,15 +141,13 @@ namespace Stalker_Mod_Manager
 
       bool Confirm(string question) =>
         MessageBox.Show(this, question, Localizer.Strings[27], MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes;
-      void Refuse(string reason) =>
-        MessageBox.Show(this, reason, Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
 
       ShowStatus(Localizer.Strings[18]);
       try
       {
         var installed = kind == InstallationSource.Archive
-          ? _app.InstallArchive(page.Game, source, ChooseGameData, Confirm, Refuse)
-          : _app.Install(page.Game, source, Path.GetFileName(source), ChooseGameData, Confirm, Refuse);
+          ? _app.InstallArchive(page.Game, source, ChooseGameData, Confirm, ShowError)
+          : _app.Install(page.Game, source, Path.GetFileName(source), ChooseGameData, Confirm, ShowError);
         if (installed is option<ModMetadata>.Some mod)
         {
           page.ModList.AddMod(mod.val);
@@ -152,7 +155,7 @@ namespace Stalker_Mod_Manager
       }
       catch (UnauthorizedAccessException)
       {
-        _ = MessageBox.Show(this, Localizer.Strings[8], Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
+        ShowError(Localizer.Strings[8]);
       }
       finally
       {
@@ -172,7 +175,7 @@ namespace Stalker_Mod_Manager
       }
       catch (UnauthorizedAccessException)
       {
-        _ = MessageBox.Show(this, Localizer.Strings[8], Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
+        ShowError(Localizer.Strings[8]);
         return;
       }
       Build(new[] { page });
@@ -287,7 +290,7 @@ namespace Stalker_Mod_Manager
             ControlEx.Invoke(this, () =>
             {
               Stop();
-              _ = MessageBox.Show(this, Localizer.Strings[8], Localizer.Strings[9], MessageBoxButtons.OK, MessageBoxIcon.Error);
+              ShowError(Localizer.Strings[8]);
             });
           }
         }

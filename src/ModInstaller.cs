@@ -179,7 +179,7 @@ namespace Stalker_Mod_Manager {
       Stop.apply_void();
     }
 
-    private static list<T> MakeList<T>(IList<T> items)
+    internal static list<T> MakeList<T>(IList<T> items)
     {
       // Builds from the back so the list keeps the order of items.
       list<T> result = list<T>.Nil._N_constant_object;
