@@ -328,7 +328,7 @@ namespace Stalker_Mod_Manager
         text.AppendLine(file.Field0);
         foreach (var conflict in file.Field1)
         {
-          text.AppendLine(string.Format(Localizer.Strings[36], conflict.LineNumber));
+          text.AppendLine(string.Format(Localizer.Strings[36], conflict.LineNumber + 1));
           text.AppendLine("(1) " + conflict.Line1).AppendLine("(2) " + conflict.Line2);
         }
       }

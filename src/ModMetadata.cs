@@ -203,9 +203,10 @@ namespace Stalker_Mod_Manager {
         option<string> readmePath = option<string>.None._N_constant_object;
         option<string> url = option<string>.None._N_constant_object;
         string version = "";
-        string GetElement() { return reader.ReadElementString(); }
+        string GetElement() { return reader.ReadString(); }
         // The first end element closes this meta, so the loop consumes exactly one meta block.
-        // Each ReadElementString leaves the reader past its own end tag.
+        // Each ReadString leaves the reader on its own end tag, so the loop's Read reaches the next
+        // element whether or not line breaks stand between them.
         while (reader.Read() && reader.NodeType != XmlNodeType.EndElement) {
           if (reader.NodeType == XmlNodeType.Element)
           switch (reader.Name) {

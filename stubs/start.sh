@@ -5,7 +5,7 @@
 # program.
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
-games=${GAMES_DIR:-/tmp/smart-mod-manager-games}
+games=${GAMES_DIR:-/tmp/mod-manager-games}
 for game in soc cs; do
   [ -d "$games/$game" ] || { mkdir -p "$games"; cp -r "$here/game" "$games/$game"; }
 done

@@ -23,7 +23,7 @@ namespace Stalker_Mod_Manager.Tests
         {
           "Conflicts between (1) a and (2) b:", "",
           "File Conflicts:", Path.Combine("textures", "shared.dds"), "",
-          "Line Conflicts:", Path.Combine("config", "system.ltx"), "line 1:", "(1) health = 2.0", "(2) health = 9.0", ""
+          "Line Conflicts:", Path.Combine("config", "system.ltx"), "line 2:", "(1) health = 2.0", "(2) health = 9.0", ""
         }, text.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
       }
     }

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using Nemerle.Collections;
 using Nemerle.Core;
 using Xunit;
@@ -19,13 +20,20 @@ namespace Stalker_Mod_Manager.Tests
         metaMap.Add("en", meta);
         _ = new ModMetadata(dir.Path, "weapons", false, metaMap, new option<Bitmap>.Some(new Bitmap(8, 4)));
 
-        var loaded = new ModMetadata(dir.Path, "weapons", true);
+        // As saved, one element a line, and then written on one line.
+        foreach (var oneLine in new[] { false, true })
+        {
+          if (oneLine)
+            File.WriteAllText(dir["desc.xml"], string.Concat(File.ReadAllLines(dir["desc.xml"]).Select(line => line.Trim())));
+          var loaded = new ModMetadata(dir.Path, "weapons", true);
 
-        Assert.Equal(("Weapons", "Author", "Text", "1.2"), (loaded.Name, loaded.Author, loaded.Description, loaded.Version));
-        Assert.Equal(dir["readme.txt"], Option.UnSome(loaded.ReadmePath));
-        Assert.Equal("http://mods.example", Option.UnSome(loaded.Url));
-        Assert.Equal(new Size(8, 4), Option.UnSome(loaded.Image).Size);
-        Assert.True(loaded.IsActive);
+          Assert.Equal(("Weapons", "Author", "Text", "1.2"), (loaded.Name, loaded.Author, loaded.Description, loaded.Version));
+          Assert.Equal("1.0006", Option.UnSome(loaded.GameVersion));
+          Assert.Equal(dir["readme.txt"], Option.UnSome(loaded.ReadmePath));
+          Assert.Equal("http://mods.example", Option.UnSome(loaded.Url));
+          Assert.Equal(new Size(8, 4), Option.UnSome(loaded.Image).Size);
+          Assert.True(loaded.IsActive);
+        }
       }
     }
 
