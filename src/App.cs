@@ -160,7 +160,7 @@ namespace Stalker_Mod_Manager
     /// </summary>
     public ModMetadata Enable(IGamePolicy game, ModMetadata mod, Func<ModMetadata, ModMetadata, ModChoice> choosePriority)
     {
-      var modDir = Path.Combine(game.InactiveModsPath, mod.Folder);
+      var modDir = ModDir(game, mod);
       var installer = new ModInstaller();
       foreach (var otherDir in Directory.GetDirectories(game.ActiveModsPath))
       {
