@@ -7,10 +7,10 @@ namespace Stalker_Mod_Manager
   internal static class ResourceLoader
   {
     [DllImport("kernel32.dll", EntryPoint = "GetModuleHandle", CharSet = CharSet.Ansi)]
-    private static extern int GetModuleHandle(string moduleName);
+    private static extern IntPtr GetModuleHandle(string moduleName);
 
     [DllImport("user32.dll", EntryPoint = "LoadIcon", CharSet = CharSet.Ansi)]
-    private static extern IntPtr LoadIcon(int instance, IntPtr iconName);
+    private static extern IntPtr LoadIcon(IntPtr instance, IntPtr iconName);
 
     /// <summary>
     /// Loads an icon resource by numeric id from the executable that started the process; the

@@ -63,7 +63,7 @@ namespace Stalker_Mod_Manager {
       try {
         // Deleting the whole output first means no files from an earlier install remain.
         Directory.Delete(dstDir, true);
-      } catch (Exception) { } // The directory may not exist, that's fine
+      } catch (DirectoryNotFoundException) { } // The directory may not exist, that's fine
 
       var patches = AggregateFiles(modsDir, "patch");
       var copies  = AggregateFiles(modsDir, "copy");
@@ -324,7 +324,7 @@ namespace Stalker_Mod_Manager {
       // Both sides use code page 1251, so patch text and the original must be in that encoding to
       // compare and write back correctly.
       using (var reader = stalkerDB.OpenRead(srcPath))
-      using (var writer = File.OpenWrite(dstPath))
+      using (var writer = File.Create(dstPath))
       using (var stream = new StreamWriter(writer, System.Text.Encoding.GetEncoding(1251)))
       using (var textReader = new StreamReader(reader, System.Text.Encoding.GetEncoding(1251))) {
         int i = 0;

@@ -46,6 +46,9 @@ namespace Stalker_Mod_Manager {
                 // The image was just appended, so its index is the last one. For example, with the
                 // default image and two mod images, the new index is 2.
                 imageIndex = _largeImageList.Images.Count - 1;
+                _smallImageList.Images.Add(image.val.ResizeProportional(
+                    _smallImageList.ImageSize.Width,
+                    _smallImageList.ImageSize.Height));
             } else {
                 imageIndex = 0;
             }
@@ -211,7 +214,7 @@ namespace Stalker_Mod_Manager {
 
                 // Setting the selection also triggers the views' own selection handlers.
                 // Subscribers can therefore get this event more than once per assignment.
-                _SelectionChanged(this, EventArgs.Empty);
+                _SelectionChanged?.Invoke(this, EventArgs.Empty);
             }
         }
         
@@ -232,7 +235,7 @@ namespace Stalker_Mod_Manager {
             }
             set {
                 _smallImageList = value;
-                _listView.SmallImageList = _largeImageList;
+                _listView.SmallImageList = _smallImageList;
             }
         }
         
@@ -475,7 +478,7 @@ namespace Stalker_Mod_Manager {
 
             // The event is raised outside the guard. One user click can therefore raise it once
             // from each view.
-            _SelectionChanged(this, EventArgs.Empty);
+            _SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void _hasseView_SelectionChanged(object sender, EventArgs e) {
@@ -495,7 +498,7 @@ namespace Stalker_Mod_Manager {
                 }
             }
 
-            _SelectionChanged(this, EventArgs.Empty);
+            _SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -74,8 +74,10 @@ namespace Stalker_Mod_Manager {
       option<Bitmap> _LoadImage() {
         try
         {
+          // A bitmap read from a stream needs that stream while it lives, so a copy is kept.
           using (FileStream stream = File.OpenRead(Path.Combine(path, imgName)))
-            return new option<Bitmap>.Some(new Bitmap(stream));
+          using (Bitmap loaded = new Bitmap(stream))
+            return new option<Bitmap>.Some(new Bitmap(loaded));
         } 
         catch
         { return option<Bitmap>.None._N_constant_object; }
@@ -151,9 +153,10 @@ namespace Stalker_Mod_Manager {
         WriteXml(writer);
       }
       // The picture is always written as PNG under the fixed name, whatever format it was loaded
-      // from.
+      // from. It is written through a file stream, as it is read, so both open the path alike.
       if (_image is option<Bitmap>.Some img)
-        img.val.Save(imgPath, ImageFormat.Png);
+        using (FileStream stream = File.Create(imgPath))
+          img.val.Save(stream, ImageFormat.Png);
     }
     private void WriteXml(XmlWriter writer) {
       void WriteElementOptionString(string name, option<string> value) {

@@ -17,8 +17,9 @@ namespace Stalker_Mod_Manager
     {
       var path = new PathAccumulator ();
 
-      // Iterates in list order; because Path.Combine drops everything before a rooted part, a
-      // later absolute element replaces the earlier ones. An empty list yields "".
+      // IterRight visits the last element first, and each one goes in front of the path built so
+      // far; because Path.Combine drops everything before a rooted part, a later absolute element
+      // replaces the earlier ones. An empty list yields "".
       ListExtension.IterRight<string> (file, path);
       return path.Path;
     }
@@ -28,11 +29,11 @@ namespace Stalker_Mod_Manager
       internal string Path = "";
 
       /// <summary>
-      /// Each call appends one element to the path built so far.
+      /// Each call puts one element in front of the path built so far.
       /// </summary>
       public override void apply_void (string f)
       {
-        Path = System.IO.Path.Combine (Path, f);
+        Path = System.IO.Path.Combine (f, Path);
       }
     }
   }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -71,6 +73,7 @@ namespace Stalker_Mod_Manager.Tests
         var script = dir.Write("zip/B/gamedata/scripts/_g.script", "-- Zipped\r\nfunction main()\r\nend\r\n");
         dir.Write("zip/B/desc.xml", Desc("Zipped", "1.0004"));
         dir.Write("zip/B/readme.txt", "read me");
+        new Bitmap(6, 3).Save(dir["zip/B/image.png"], ImageFormat.Png);
         ZipFile.CreateFromDirectory(dir["zip"], dir["mod.zip"]);
         List<string> offered = null;
         string question = null;
@@ -83,6 +86,7 @@ namespace Stalker_Mod_Manager.Tests
         var mod = Option.UnSome(installed);
         Assert.Equal("Zipped", mod.Name);
         Assert.Equal("read me", File.ReadAllText(Option.UnSome(mod.ReadmePath)));
+        Assert.Equal(new Size(6, 3), Option.UnSome(mod.Image).Size);
         Assert.Equal(File.ReadAllLines(script), Build(game, dir, "scripts/_g.script"));
       }
     }
