@@ -1,5 +1,5 @@
 using System.Drawing;
-using Nemerle.Collections;
+using System.Drawing.Imaging;
 using Nemerle.Core;
 using Xunit;
 
@@ -13,10 +13,9 @@ namespace Stalker_Mod_Manager.Tests
       using (var dir = new TempDir())
       using (var view = new ModListView())
       {
-        var metaMap = new Hashtable<string, ModMetadata.Meta>();
-        metaMap.Add("en", new ModMetadata.Meta("", "", option<string>.None._N_constant_object, "Pictured",
-          option<string>.None._N_constant_object, option<string>.None._N_constant_object, "1.0"));
-        var mod = new ModMetadata(dir.Path, "Pictured", false, metaMap, new option<Bitmap>.Some(new Bitmap(8, 8)));
+        AppTests.WriteMod(dir.Path, "Pictured");
+        new Bitmap(8, 8).Save(dir["image.png"], ImageFormat.Png);
+        var mod = new ModMetadata(dir.Path, "Pictured", false);
 
         view.AddMod(mod);
         view.ModViewType = ModViewType.Details;
