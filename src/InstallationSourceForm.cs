@@ -32,7 +32,7 @@ namespace Stalker_Mod_Manager
         base.SuspendLayout();
         this._archiveRadio.AutoSize = true;
         this._archiveRadio.Location = new Drawing.Point(12, 12);
-        this._archiveRadio.Size = new Drawing.Size(189, 0x11);
+        this._archiveRadio.Size = new Drawing.Size(189, 17);
         this._archiveRadio.TabIndex = 0;
         this._archiveRadio.TabStop = true;
         this._archiveRadio.Text = Localizer.Strings[13] + " (*.7z, *.zip, *.rar)";
@@ -58,7 +58,7 @@ namespace Stalker_Mod_Manager
         this._cancelButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
         this._cancelButton.AutoSizeMode = AutoSizeMode.GrowAndShrink;
         this._cancelButton.Location = new Drawing.Point(120, 11);
-        this._cancelButton.Size = new Drawing.Size(0x4b, 0x17);
+        this._cancelButton.Size = new Drawing.Size(75, 23);
         this._cancelButton.TabIndex = 3;
         this._cancelButton.Text = Localizer.Strings[14];
         this._cancelButton.UseVisualStyleBackColor = true;
@@ -66,24 +66,23 @@ namespace Stalker_Mod_Manager
         this._commandPanel.Controls.Add(this._okButton);
         this._commandPanel.BackColor = Drawing.SystemColors.Control;
         this._commandPanel.Dock = DockStyle.Bottom;
-        this._commandPanel.Location = new Drawing.Point(0, 0x41);
-        this._commandPanel.Size = new Drawing.Size(0xcf, 0x2e);
+        this._commandPanel.Location = new Drawing.Point(0, 65);
+        this._commandPanel.Size = new Drawing.Size(207, 46);
         this._commandPanel.TabIndex = 4;
         this._directoryRadio.AutoSize = true;
-        this._directoryRadio.Location = new Drawing.Point(12, 0x23);
-        this._directoryRadio.Size = new Drawing.Size(0x9f, 0x11);
+        this._directoryRadio.Location = new Drawing.Point(12, 35);
+        this._directoryRadio.Size = new Drawing.Size(159, 17);
         this._directoryRadio.TabIndex = 1;
         this._directoryRadio.TabStop = true;
         this._directoryRadio.Text = Localizer.Strings[15];
         this._directoryRadio.UseVisualStyleBackColor = true;
         this._okButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-        this._okButton.Location = new Drawing.Point(0x27, 11);
-        this._okButton.Size = new Drawing.Size(0x4b, 0x17);
+        this._okButton.Location = new Drawing.Point(39, 11);
+        this._okButton.Size = new Drawing.Size(75, 23);
         this._okButton.TabIndex = 2;
         this._okButton.Text = Localizer.Strings[3];
         this._okButton.UseVisualStyleBackColor = true;
-        EventHandler handler = new EventHandler(this._okButton_Click);
-        this._okButton.Click += handler;
+        this._okButton.Click += new EventHandler(this._okButton_Click);
         base.Controls.Add(this._bodyPanel);
         base.Controls.Add(this._commandPanel);
         base.AcceptButton = this._okButton;
@@ -93,7 +92,7 @@ namespace Stalker_Mod_Manager
         base.AutoSizeMode = AutoSizeMode.GrowAndShrink;
         this.BackColor = Drawing.SystemColors.Window;
         base.CancelButton = this._cancelButton;
-        base.ClientSize = new Drawing.Size(260, 0x72);
+        base.ClientSize = new Drawing.Size(260, 114);
         base.ControlBox = false;
         base.FormBorderStyle = FormBorderStyle.FixedDialog;
         base.ShowInTaskbar = false;
@@ -119,7 +118,7 @@ namespace Stalker_Mod_Manager
       get => _archiveRadio.Checked ? InstallationSource.Archive : InstallationSource.Directory;
     }
 
-    private void _okButton_Click(object _, EventArgs _1)
+    private void _okButton_Click(object sender, EventArgs e)
     {
       // Setting DialogResult before Close makes ShowDialog return OK; the Cancel button relies on
       // CancelButton instead.

@@ -70,7 +70,7 @@ namespace Stalker_Mod_Manager
             _closeButton.Size = new System.Drawing.Size(75, 23);
             _closeButton.Text = Localizer.Strings[47];
             _closeButton.UseVisualStyleBackColor = true;
-            _closeButton.Click += delegate(object _param1, System.EventArgs _param2) { OnClose(); };
+            _closeButton.Click += delegate(object sender, System.EventArgs e) { OnClose(); };
             // 
             // _commandPanel
             // 
@@ -111,7 +111,7 @@ namespace Stalker_Mod_Manager
             _deleteButton.Size = new System.Drawing.Size(75, 23);
             _deleteButton.Text = Localizer.Strings[49];
             _deleteButton.UseVisualStyleBackColor = true;
-            _deleteButton.Click += delegate(object _param1, System.EventArgs _param2) { OnDelete(); };
+            _deleteButton.Click += delegate(object sender, System.EventArgs e) { OnDelete(); };
             // 
             // _listPanel
             // 
@@ -131,7 +131,7 @@ namespace Stalker_Mod_Manager
             _listView.Margin = new System.Windows.Forms.Padding(0);
             _listView.MultiSelect = false;
             _listView.View = System.Windows.Forms.View.Details;
-            _listView.SelectedIndexChanged += delegate(object _param1, System.EventArgs _param2) { OnSelectionChanged(); };
+            _listView.SelectedIndexChanged += delegate(object sender, System.EventArgs e) { OnSelectionChanged(); };
             // 
             // _loadButton
             // 
@@ -140,7 +140,7 @@ namespace Stalker_Mod_Manager
             _loadButton.Size = new System.Drawing.Size(75, 23);
             _loadButton.Text = Localizer.Strings[51];
             _loadButton.UseVisualStyleBackColor = true;
-            _loadButton.Click += delegate(object _param1, System.EventArgs _param2) { OnLoad(); };
+            _loadButton.Click += delegate(object sender, System.EventArgs e) { OnLoad(); };
             // 
             // _mainText
             // 
@@ -157,7 +157,7 @@ namespace Stalker_Mod_Manager
             _saveButton.Size = new System.Drawing.Size(75, 23);
             _saveButton.Text = Localizer.Strings[52];
             _saveButton.UseVisualStyleBackColor = true;
-            _saveButton.Click += delegate(object _param1, System.EventArgs _param2) { OnSave(); };
+            _saveButton.Click += delegate(object sender, System.EventArgs e) { OnSave(); };
             // 
             // _selectionGrid
             // 
@@ -187,7 +187,7 @@ namespace Stalker_Mod_Manager
             // 
             _selectionText.Anchor = (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
             _selectionText.Margin = new System.Windows.Forms.Padding(0);
-            _selectionText.TextChanged += delegate(object _param1, System.EventArgs _param2) { OnSelectionTextChanged(); };
+            _selectionText.TextChanged += delegate(object sender, System.EventArgs e) { OnSelectionTextChanged(); };
             // 
             // _splitPane
             // 
@@ -214,7 +214,7 @@ namespace Stalker_Mod_Manager
             Experience.MakeDialogBody(this);
             Controls.Add(_bodyPanel);
             Controls.Add(_commandPanel);
-            Shown += delegate(object _param1, System.EventArgs _param2) { OnShown(); };
+            Shown += delegate(object sender, System.EventArgs e) { OnShown(); };
             _bodyPanel.ResumeLayout(false);
             _buttonGrid.ResumeLayout(false);
             _commandPanel.ResumeLayout(false);
