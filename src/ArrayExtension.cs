@@ -19,7 +19,7 @@ namespace Stalker_Mod_Manager
         {
             // First pass counts matches so the result array is sized exactly; f runs twice per
             // element, so it must give the same answer both times.
-            T[] b = new T[a.Fold(0, (_, i) => i + (f((T)_) ? 1 : 0))];
+            T[] b = new T[a.Fold(0, (x, count) => count + (f((T)x) ? 1 : 0))];
             // stuff, because List<T>.ConvertAll wastes memory
             int j = 0;
             foreach (T i in a)

@@ -18,13 +18,13 @@ namespace Stalker_Mod_Manager
     /// the path is null.
     /// </summary>
     public MockGameDetector (
-      string _gamePath,
-      string _gameVersion,
-      string _gameLanguage)
+      string gamePath,
+      string gameVersion,
+      string gameLanguage)
     {
-      this._gameLanguage = _gameLanguage;
-      this._gameVersion  = _gameVersion;
-      this._gamePath     = _gamePath;
+      _gameLanguage = gameLanguage;
+      _gameVersion  = gameVersion;
+      _gamePath     = gamePath;
     }
     
     public string GetGamePath ()

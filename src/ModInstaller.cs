@@ -81,7 +81,7 @@ namespace Stalker_Mod_Manager {
       };
       
       foreach (FileSources patch in patches) {
-        string state = patch.Field0;
+        string file = patch.Field0;
         list<ModSource> srcs = patch.Field1;
         if (!IsCancelled.apply()) {
           // collect edits by line numbers
@@ -117,9 +117,9 @@ namespace Stalker_Mod_Manager {
                 string line = change.Line;
                 // there can be only one change
                 if (changeList.changes.Contains(lineNum)) {
-                  string state1 = changeList.changes[lineNum].Field0;
+                  string otherMod = changeList.changes[lineNum].Field0;
                   // choosing one entirely over the other
-                  string resolution = ResolveConflict.apply(MakeList(new[] { mod, state1 }));
+                  string resolution = ResolveConflict.apply(MakeList(new[] { mod, otherMod }));
 
                   // Any resolution other than the new mod keeps the earlier entry, including a
                   // name matching neither mod.
@@ -132,16 +132,16 @@ namespace Stalker_Mod_Manager {
             }
           }
 
-          var dstPath = Path.Combine(dstDir, state);
+          var dstPath = Path.Combine(dstDir, file);
           Directory.CreateDirectory(Path.GetDirectoryName(dstPath));
-          ApplyChanges(stalkerDB, state, dstPath, changeList);
+          ApplyChanges(stalkerDB, file, dstPath, changeList);
           incrementProgress();
         }
       }
 
       // overlays
       foreach (FileSources copy in copies) {
-        string state = copy.Field0;
+        string file = copy.Field0;
         list<ModSource> src = copy.Field1;
         if (!IsCancelled.apply()) {
           var mods = new List<string>();
@@ -159,7 +159,7 @@ namespace Stalker_Mod_Manager {
             }
           }
 
-          var dstPath = Path.Combine(dstDir, state);
+          var dstPath = Path.Combine(dstDir, file);
           Directory.CreateDirectory(Path.GetDirectoryName(dstPath));
 
           // Copy with overwrite fails on a read-only destination, so the attribute is cleared and
@@ -323,18 +323,18 @@ namespace Stalker_Mod_Manager {
     {
       // Both sides use code page 1251, so patch text and the original must be in that encoding to
       // compare and write back correctly.
-      using (var reader = stalkerDB.OpenRead(srcPath))
-      using (var writer = File.Create(dstPath))
-      using (var stream = new StreamWriter(writer, System.Text.Encoding.GetEncoding(1251)))
-      using (var textReader = new StreamReader(reader, System.Text.Encoding.GetEncoding(1251))) {
+      using (var original = stalkerDB.OpenRead(srcPath))
+      using (var patched = File.Create(dstPath))
+      using (var writer = new StreamWriter(patched, System.Text.Encoding.GetEncoding(1251)))
+      using (var reader = new StreamReader(original, System.Text.Encoding.GetEncoding(1251))) {
         int i = 0;
-        foreach (string line in TextReaderExtension.Lines(textReader)) {
+        foreach (string line in TextReaderExtension.Lines(reader)) {
           // Insertions keyed by i go before original line i, so they survive even when that line
           // is changed or deleted.
           if (changeList.insertions.Contains(i)) {
             var ins = changeList.insertions[i];
             foreach (string str in ins) {
-              stream.WriteLine(str);
+              writer.WriteLine(str);
             }
           }
           // A changed line replaces the original; a null replacement is a deletion and writes
@@ -342,10 +342,10 @@ namespace Stalker_Mod_Manager {
           if (changeList.changes.Contains(i)) {
             string s = changeList.changes[i].Field1;
             if (null != s) {
-              stream.WriteLine(s);
+              writer.WriteLine(s);
             }
           } else {
-            stream.WriteLine(line);
+            writer.WriteLine(line);
           }
           ++i;
         }
@@ -354,7 +354,7 @@ namespace Stalker_Mod_Manager {
         if (changeList.insertions.Contains(i)) {
           var ins = changeList.insertions[i];
           foreach (string str in ins) {
-            stream.WriteLine(str);
+            writer.WriteLine(str);
           }
         }
       }

@@ -39,12 +39,12 @@ namespace Stalker_Mod_Manager {
       // int.Parse throw.
       switch (int.Parse(Read())) {
       case 1:
-        int cnt2 = int.Parse(Read());
-        while (cnt2-- > 0) {
+        int modCount = int.Parse(Read());
+        while (modCount-- > 0) {
           string mod1 = Read();
-          int cnt = int.Parse(Read());
-          Hashtable<string, object> hash = new Hashtable<string, object>(cnt);
-          while (cnt-- > 0) {
+          int lesserCount = int.Parse(Read());
+          Hashtable<string, object> hash = new Hashtable<string, object>(lesserCount);
+          while (lesserCount-- > 0) {
             hash.Add(Read(), null);
           }
           _ordering.Add(mod1, hash);

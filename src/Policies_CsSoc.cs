@@ -64,8 +64,8 @@ namespace Stalker_Mod_Manager
       {
         // The user.ltx file is in the folder that fsgame.ltx maps to "$app_data_root$", which is
         // resolved against the game root.
-        string user_ltx_path = FsGame.Parse(FsGamePath).GetPath("$app_data_root$", gameRoot);
-        return Path.Combine(user_ltx_path, "user.ltx");
+        string appDataRoot = FsGame.Parse(FsGamePath).GetPath("$app_data_root$", gameRoot);
+        return Path.Combine(appDataRoot, "user.ltx");
       }
     }
 
@@ -236,8 +236,8 @@ namespace Stalker_Mod_Manager
     {
       get
       {
-        string user_ltx_path = FsGame.Parse(FsGamePath).GetPath("$app_data_root$", gameRoot);
-        return Path.Combine(user_ltx_path, "user.ltx");
+        string appDataRoot = FsGame.Parse(FsGamePath).GetPath("$app_data_root$", gameRoot);
+        return Path.Combine(appDataRoot, "user.ltx");
       }
     }
 

@@ -46,7 +46,7 @@ namespace Stalker_Mod_Manager
 
     #region Event handlers
 
-    private static void OnUnhandledException(object _s, UnhandledExceptionEventArgs e)
+    private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
       // Environment.Exit is needed on top of Application.Exit, because a worker-thread failure
       // would otherwise leave the process running.

@@ -33,9 +33,9 @@ namespace Stalker_Mod_Manager
       LastInstallSource = "";
       LastSelectedGame = "";
       // Default window is 600 wide and 600 × 0.618 = 370 high after truncation.
-      int height = 600; double golden_ratio = 0.618;
+      int width = 600; double golden_ratio = 0.618;
 
-      MainWindowSize = new Size(height, checked((int)(height * golden_ratio)));
+      MainWindowSize = new Size(width, checked((int)(width * golden_ratio)));
       SoC_GamePageSettings = new GamePageSettings();
       CS_GamePageSettings = new GamePageSettings();
     }

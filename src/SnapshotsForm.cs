@@ -124,10 +124,10 @@ namespace Stalker_Mod_Manager
 
         if (Items.Count > 0)
         {
-            var Text = Items[0].Text;
+            var name = Items[0].Text;
 
-            _selectionText.Text = Text;
-            Contents = GetContents.apply(Text);
+            _selectionText.Text = name;
+            Contents = GetContents.apply(name);
         }
         else
         {
@@ -155,11 +155,11 @@ namespace Stalker_Mod_Manager
 
     private void UpdateButtonState()
     {
-        var Text = _selectionText.Text;
+        var name = _selectionText.Text;
 
         // An empty name disables every command, so the callbacks never receive an empty string
         // from these buttons.
-        if (Text == "")
+        if (name == "")
         {
             _deleteButton.Enabled = false;
             _saveButton.Enabled = false;
@@ -169,7 +169,7 @@ namespace Stalker_Mod_Manager
         {
             // Buttons follow the list selection, not the whole list: a typed name matching an
             // unselected snapshot still counts as new, so only Save is enabled.
-            var Exists = _listView.SelectedItems.Cast<ListViewItem>().Any(item => item.Text == Text);
+            var Exists = _listView.SelectedItems.Cast<ListViewItem>().Any(item => item.Text == name);
 
             _deleteButton.Enabled = Exists;
             _saveButton.Enabled = !Exists;
