@@ -81,17 +81,16 @@ namespace Stalker_Mod_Manager {
 
         public void RemoveMod(ModMetadata mod) {
             foreach(object obj in _listView.Items) {
-                if(obj is ListViewItem && ((ModMetadata)((ListViewItem)obj).Tag) == mod) {
-                    _listView.Items.Remove((ListViewItem)obj);
+                if(obj is ListViewItem listViewItem && (ModMetadata)listViewItem.Tag == mod) {
+                    _listView.Items.Remove(listViewItem);
                     break;
                 }
             }
 
             // Each view is searched on its own, so a mod missing from one view does not stop its
             // removal from the others.
-            foreach(HasseView.Item tempItem in _hasseView.Items) {
-                if(tempItem is HasseItem) {
-                    HasseItem item = (HasseItem)tempItem;
+            foreach(HasseView.Item viewItem in _hasseView.Items) {
+                if(viewItem is HasseItem item) {
                     if(item.Mod == mod) {
                         _hasseView.RemoveItem(item);
                         break;
@@ -101,8 +100,7 @@ namespace Stalker_Mod_Manager {
 
             for(var list = _items; list is list<Item>.Cons; ) {
                 var xs = ((list<Item>.Cons)list).tl;
-                var x = ((list<Item>.Cons)list).hd;
-                var it = x;
+                var it = ((list<Item>.Cons)list).hd;
                 if(it.Mod == mod) {
                     _items = _items.Remove(it);
                     break;
@@ -115,10 +113,10 @@ namespace Stalker_Mod_Manager {
         public void ReplaceMod(ModMetadata oldMod, ModMetadata newMod) {
             // The selection is read before removal, because removing the entries drops the
             // selection. The same position is then restored on the new entry.
-            bool b = Selection is option<ModMetadata>.Some selected && selected.val == oldMod;
+            bool wasSelected = Selection is option<ModMetadata>.Some selected && selected.val == oldMod;
             RemoveMod(oldMod);
             AddMod(newMod);
-            if(b)
+            if(wasSelected)
                 Selection = new option<ModMetadata>.Some(newMod);
         }
 
@@ -131,8 +129,7 @@ namespace Stalker_Mod_Manager {
         public void EnableMod(ModMetadata mod) {
             // An unknown mod is ignored. Only the state text and colour change; the diagram order
             // does not.
-            var temp = _items.Find(new ItemMatch(item => item.Mod == mod));
-            if(temp is option<Item>.Some found) {
+            if(_items.Find(new ItemMatch(item => item.Mod == mod)) is option<Item>.Some found) {
                 var enabledItem = found.val;
                 enabledItem.ListViewItem.SubItems[3].Text = Localizer.Strings[42];
                 enabledItem.ListViewItem.ForeColor = _enabledForeColor;
@@ -140,8 +137,7 @@ namespace Stalker_Mod_Manager {
         }
 		
         public void DisableMod(ModMetadata mod) {
-            var temp = _items.Find(new ItemMatch(item => item.Mod == mod));
-            if(temp is option<Item>.Some found) {
+            if(_items.Find(new ItemMatch(item => item.Mod == mod)) is option<Item>.Some found) {
                 var disabledItem = found.val;
                 disabledItem.ListViewItem.SubItems[3].Text = Localizer.Strings[43];
                 disabledItem.ListViewItem.ForeColor = _disabledForeColor;
@@ -204,9 +200,9 @@ namespace Stalker_Mod_Manager {
                 // passes None on.
                 if(value is option<ModMetadata>.Some selected) {
                     var mod = selected.val;
-                    var temp = _items.Find(new ItemMatch(item => item.Mod == mod));
-                    SetListViewSelection(temp);
-                    SetHasseViewSelection(temp);
+                    var found = _items.Find(new ItemMatch(item => item.Mod == mod));
+                    SetListViewSelection(found);
+                    SetHasseViewSelection(found);
                 } else {
                     SetListViewSelection(option<Item>.None._N_constant_object);
                     SetHasseViewSelection(option<Item>.None._N_constant_object);
@@ -340,8 +336,7 @@ namespace Stalker_Mod_Manager {
 
         private void SizeListViewColumns() {
             foreach(object obj in _listView.Columns) {
-                if(obj is ColumnHeader) {
-                    ColumnHeader column = (ColumnHeader)obj;
+                if(obj is ColumnHeader column) {
                     // A width of -1 sizes each column to its longest entry.
                     column.Width = - 1;
                 }
@@ -395,9 +390,9 @@ namespace Stalker_Mod_Manager {
             /// anything, so it gets no edges in the diagram.
             /// </summary>
             public bool IsLessThan(HasseView.Item item) {
-                return item is ModListView.HasseItem && _mod.IsActive && 
-                    ((ModListView.HasseItem)item)._mod.IsActive && 
-                    CompareMods.apply(_mod, ((ModListView.HasseItem)item)._mod) < 0;
+                return item is ModListView.HasseItem other && _mod.IsActive && 
+                    other._mod.IsActive && 
+                    CompareMods.apply(_mod, other._mod) < 0;
             }
         }
 
@@ -443,17 +438,17 @@ namespace Stalker_Mod_Manager {
         }
 
         private void SetHasseViewSelection(option<Item> item) {
-            if(item is option<Item>.Some temp)
-                _hasseView.Selection = new option<HasseView.Item>.Some(temp.val.HasseViewItem);
+            if(item is option<Item>.Some some)
+                _hasseView.Selection = new option<HasseView.Item>.Some(some.val.HasseViewItem);
             else _hasseView.Selection = option<HasseView.Item>.None._N_constant_object;
         }
 
         private void SetListViewSelection(option<Item> item) {
-            if(item is option<Item>.Some temp) {
+            if(item is option<Item>.Some some) {
                 // Any old selection is cleared first, so only the matched item stays selected.
                 _listView.SelectedItems.Clear();
-                temp.val.ListViewItem.Selected = true;
-                temp.val.ListViewItem.Focused = true;
+                some.val.ListViewItem.Selected = true;
+                some.val.ListViewItem.Focused = true;
             }
             else _listView.SelectedItems.Clear();
         }
@@ -485,9 +480,7 @@ namespace Stalker_Mod_Manager {
             if(!_isSynchronizingSelection) {
                 _isSynchronizingSelection = true;
                 try {
-					// The diagram selection is read once, so the lookup below uses a single value.
-					var _temp = _hasseView.Selection;
-					if(_temp is option<HasseView.Item>.Some selected) {
+					if(_hasseView.Selection is option<HasseView.Item>.Some selected) {
                         var hasseViewItem = selected.val;
                         SetListViewSelection(_items.Find(new ItemMatch(item => item.HasseViewItem == hasseViewItem)));
                     } else {
