@@ -13,14 +13,12 @@ namespace Stalker_Mod_Manager
             Directory.CreateDirectory(dst);
             foreach (string file in Directory.GetFiles(src))
             {
-                string n = file;
-                File.Copy(n, Path.Combine(dst, Path.GetFileName(n)));
+                File.Copy(file, Path.Combine(dst, Path.GetFileName(file)));
             }
             if (depth > 0)
                 foreach (string d in Directory.GetDirectories(src))
                 {
-                    string n = d;
-                    Copy(n, Path.Combine(dst, Path.GetFileName(n)), depth - 1);
+                    Copy(d, Path.Combine(dst, Path.GetFileName(d)), depth - 1);
                 }
         }
 

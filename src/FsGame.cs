@@ -50,7 +50,7 @@ namespace Stalker_Mod_Manager
     }
 
     ///<summary>
-    ///Resolves a variable defined in fsgamedata by variable tree.
+    ///Resolves a variable defined in fsgame.ltx by variable tree.
     ///</summary>
     ///<param name="name">The name of the variable, such as $mod_dir$.</param>
     ///<param name="gameRoot">The root directory of the game.</param>
@@ -67,9 +67,7 @@ namespace Stalker_Mod_Manager
           map[variable.First ()] = variable.Skip (3).ToList ();
       }
 
-      var path = string.Concat (Resolve (new List<string> { name }, map, 0));
-
-      return path;
+      return string.Concat (Resolve (new List<string> { name }, map, 0));
     }
 
     private static List<string> Resolve (List<string> parts, Dictionary<string, List<string>> map, int depth)

@@ -11,13 +11,10 @@ namespace Stalker_Mod_Manager
         /// </summary>
         public static void IterRight<T>(this list<T> l, Action<T> f)
         {
-            T a = default(T);
-            if (l is list<T>.Cons)
+            if (l is list<T>.Cons cons)
             {
-                var cons = (list<T>.Cons)l;
-                a = cons.hd;
                 cons.tl.IterRight(f);
-                f(a);
+                f(cons.hd);
             }
         }
     }

@@ -24,12 +24,10 @@ internal class ListViewHeader<T>
         break;
       }
 
-      var name = columns[i].Field0;
-      var converter = columns[i].Field1;
-      converters[i] = converter;
+      converters[i] = columns[i].Field1;
 
       var column = new ColumnHeader();
-      column.Text = name;
+      column.Text = columns[i].Field0;
       _ = listView.Columns.Add(column);
     }
 

@@ -424,7 +424,7 @@ namespace Stalker_Mod_Manager
       /// </summary>
       public void LoadMods(App app)
       {
-        var failures = new System.Collections.Generic.List<string>();
+        var failures = new List<string>();
         foreach (var installed in app.LoadMods(Game))
         {
           if (installed is InstalledMod.Mod mod)

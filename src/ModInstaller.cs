@@ -77,7 +77,7 @@ namespace Stalker_Mod_Manager {
       // 3/4 = 0.25. Cancelled files are skipped without a call, so progress can stop short of 1.
       Action incrementProgress = () => {
         filesRemaining--;
-        Advance.apply_void(1f - (float)filesRemaining / (float)fileCount);
+        Advance.apply_void(1f - (float)filesRemaining / fileCount);
       };
       
       foreach (FileSources patch in patches) {
@@ -416,8 +416,7 @@ namespace Stalker_Mod_Manager {
       foreach (Edit edit in ExtractEdits(file)) {
         var change = edit as Edit.Change;
         if (change != null) {
-          int lineNumber = change.LineNumber;
-          set = set.Add(lineNumber);
+          set = set.Add(change.LineNumber);
         }
       }
 

@@ -95,10 +95,9 @@ namespace Stalker_Mod_Manager {
         usedMods.Add(entry.Key, false);
       }
       foreach (string mod in mods) {
-        string curmod = mod;
-        if (!_ordering.Contains(curmod))
-          Add(curmod);
-        usedMods[curmod] = true;
+        if (!_ordering.Contains(mod))
+          Add(mod);
+        usedMods[mod] = true;
       }
       // Removal happens after the scan of usedMods, so _ordering is never changed while it is
       // being enumerated.

@@ -132,13 +132,12 @@ namespace Stalker_Mod_Manager
 
     public void Configure()
     {
-      Function<list<string>, list<string>> enableGamedata = new EnableGamedataEntry();
       // Access denied while reading or writing fsgame.ltx is ignored so that configuration still
       // goes on. Any other exception from parsing or saving reaches the caller.
       try
       {
         FsGame.Parse(FsGamePath)
-          .Map(enableGamedata)
+          .Map(new EnableGamedataEntry())
           .Save(FsGamePath);
       }
       catch (UnauthorizedAccessException)
@@ -304,11 +303,10 @@ namespace Stalker_Mod_Manager
 
     public void Configure()
     {
-      Function<list<string>, list<string>> enableGamedata = new EnableGamedataEntry();
       try
       {
         FsGame.Parse(FsGamePath)
-          .Map(enableGamedata)
+          .Map(new EnableGamedataEntry())
           .Save(FsGamePath);
       }
       catch (UnauthorizedAccessException)

@@ -15,8 +15,7 @@ namespace Stalker_Mod_Manager
     {
       // Hooked before anything else runs so that failures during migration or settings loading are
       // reported too.
-      var currentDomain = AppDomain.CurrentDomain;
-      currentDomain.UnhandledException += OnUnhandledException;
+      AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
 
       Application.EnableVisualStyles();
       // ThrowException sends UI-thread exceptions to the AppDomain handler instead of the default

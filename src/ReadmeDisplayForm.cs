@@ -115,7 +115,7 @@ namespace Stalker_Mod_Manager
       if (selected is int)
       {
         int size = (int)selected;
-        _mainText.Font = new Font(_mainText.Font.FontFamily, (float)size);
+        _mainText.Font = new Font(_mainText.Font.FontFamily, size);
       }
     }
 
@@ -127,7 +127,7 @@ namespace Stalker_Mod_Manager
         // Sizes typed by hand are applied only between 1 and 72; text that is not a whole number
         // or does not fit an int is ignored, leaving the current font.
         if (size > 0 && size <= 72)
-          _mainText.Font = new Font(_mainText.Font.FontFamily, (float)size);
+          _mainText.Font = new Font(_mainText.Font.FontFamily, size);
       }
       catch (FormatException)
       {
