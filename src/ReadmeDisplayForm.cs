@@ -111,10 +111,8 @@ namespace Stalker_Mod_Manager
 
     private void OnFontSizeSelectionChanged()
     {
-      object selected = _fontSize.SelectedItem;
-      if (selected is int)
+      if (_fontSize.SelectedItem is int size)
       {
-        int size = (int)selected;
         _mainText.Font = new Font(_mainText.Font.FontFamily, size);
       }
     }
